@@ -1,0 +1,10 @@
+using Unity.Netcode;
+using UnityEngine;
+
+namespace NorteNor
+{
+    public class Bait : MonoBehaviour
+    {
+        public float multi = 1f;
+    }
+}

@@ -1,0 +1,35 @@
+using LethalLevelLoader;
+using RalleZoCraft;
+using Unity.Netcode;
+using UnityEngine;
+
+namespace NorteNor
+{
+    public class Crockpot : Crafter
+    {
+        public override void OnNetworkSpawn()
+        {
+            
+            recipeList = Plugin.crockpot;
+        }
+
+        public Crockpot()
+        {
+        }
+
+        protected override void __initializeVariables()
+        {
+            base.__initializeVariables();
+        }
+
+        protected override void __initializeRpcs()
+        {
+            base.__initializeRpcs();
+        }
+
+        protected internal override string __getTypeName()
+        {
+            return "Crockpot";
+        }
+    }
+}

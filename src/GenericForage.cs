@@ -1,0 +1,51 @@
+using System;
+using GameNetcodeStuff;
+using HarmonyLib;
+using LethalLevelLoader;
+using RalleZoCraft;
+using Unity.Netcode;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace NorteNor;
+
+public class GenericForage : Forage
+{
+    internal override void Produce()
+    {
+        // Rolls 0 to 98, so grow0 is a percent chance; at most one spawn1 item until grown is
+        // cleared.
+        if (grown || Random.Range(0, 99) > grow0) return;
+        var cur = Instantiate(spawn1, transform.position, transform.rotation, transform);
+        cur.GetComponent<NetworkObject>().Spawn();
+        SpawnItemClientRpc(cur.GetComponent<NetworkObject>(), Random.Range(maxValue1/2, maxValue1));
+        grown = true;
+    }
+
+    public override void OnNetworkSpawn()
+    {
+        // Only the host keeps the list that drives growth.
+        if (!IsHost) return;
+        HarmonyPatches.forage.Add(this);
+    }
+
+    private void Start()
+    {
+        // Clients drop locally created copies; networked ones arrive through spawning.
+        if (!GameNetworkManager.Instance.isHostingGame)
+        {
+            if (!IsSpawned) Destroy(gameObject);
+            return;
+        }
+
+        // Casts down from two units above to settle the plant on the ground and tilt it to the
+        // surface.
+        if (Physics.Raycast(transform.position+Vector3.up*2, Vector3.down, out RaycastHit lHit, 5f, 1107298561))
+        {
+            transform.position = lHit.point;
+            transform.up = lHit.normal;
+            transform.Rotate(Vector3.up*Random.Range(-180, 180), Space.Self);
+        }
+        GetComponent<NetworkObject>().Spawn(true);
+    }
+}

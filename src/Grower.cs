@@ -1,0 +1,21 @@
+using GameNetcodeStuff;
+using RalleZoCraft;
+using Unity.Netcode;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace NorteNor;
+
+/// <summary>
+/// Base for growing objects; subclasses override Produce and Age.
+/// </summary>
+public class Grower : NetworkBehaviour
+{
+    internal virtual void Produce()
+    {
+    }
+    internal virtual void Age()
+    {
+
+    }
+}
