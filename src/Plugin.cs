@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Unity.Netcode;
 using UnityEngine;
-using MelMelCraft;
+using RalleZoCraft;
 using System;
 using HarmonyLib;
 using BepInEx.Bootstrap;
@@ -260,7 +260,7 @@ namespace NorteNor
                             UnlockablesList list = Plugin.bundle.LoadAsset<UnlockablesList>("Assets/LorrolorCooked/Asset/Furniture.asset");
                             // Furniture index 7 is expected to hold the soda stack at this path;
                             // any missing part lands in the catch below.
-                            list.unlockables[7].prefabObject.transform.Find("ObjectPlacements/Anim0/Door0/Soda0").GetComponent<MelMelCraft.Stack>().item = item;
+                            list.unlockables[7].prefabObject.transform.Find("ObjectPlacements/Anim0/Door0/Soda0").GetComponent<RalleZoCraft.Stack>().item = item;
                             // The soda material copies the texture of the game's red soda so both
                             // look the same.
                             Plugin.bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Soda0.mat").mainTexture = item.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials[0].mainTexture;
@@ -359,7 +359,7 @@ namespace NorteNor
                         // The total is the sum of the amounts: "3;2|5;1" gives 3.
                         totalQuant += short.Parse(number[1], CultureInfo.InvariantCulture);
                     }
-                    MelMelCraft.Plugin.RegisterRecipe(crafter, order.ToArray(), ingreds.ToArray(), times.ToArray(), totalQuant, totalQuant, short.Parse(splitLine[1], CultureInfo.InvariantCulture), short.Parse(splitLine[4], CultureInfo.InvariantCulture));
+                    RalleZoCraft.Plugin.RegisterRecipe(crafter, order.ToArray(), ingreds.ToArray(), times.ToArray(), totalQuant, totalQuant, short.Parse(splitLine[1], CultureInfo.InvariantCulture), short.Parse(splitLine[4], CultureInfo.InvariantCulture));
                 }
             }
             catch
@@ -454,7 +454,7 @@ namespace NorteNor
         private static void HazardWeight(IndoorMapHazardType bush, int weight0, string weight1, string weight2) //Add hazards to each level
         {
             // The prefab is registered with the crafting library before any level gets the hazard.
-            MelMelCraft.Plugin.hazardInside.Add(bush.prefabToSpawn);
+            RalleZoCraft.Plugin.hazardInside.Add(bush.prefabToSpawn);
             foreach (ExtendedLevel level in PatchedContent.ExtendedLevels)
             {
                 if (weight0 != 0)
