@@ -34,8 +34,10 @@ namespace BepInEx.Configuration
             }
         }
 
+        /// <summary>Binding a key again gives the entry already bound.</summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
+            if (entries.OfType<ConfigEntry<T>>().FirstOrDefault(e => e.Section == section && e.Key == key) is { } bound) return bound;
             var entry = new ConfigEntry<T>(section, key, defaultValue, description);
             entries.Add(entry);
             if (stored.TryGetValue((section, key), out string text)) entry.Value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);

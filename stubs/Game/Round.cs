@@ -45,7 +45,7 @@ public class StartOfRound : NetworkBehaviour
     {
         Instance = this;
         elevatorTransform = new GameObject("HangarShip").transform;
-        levels = vanillaLevels ??= new[] { Level("41 Experimentation", "lethal_company:wasteland"), Level("56 Vow", "lethal_company:forest", "lethal_company:valley"), Level("8 Titan", "lethal_company:snow") };
+        levels = vanillaLevels ??= new[] { Level("41 Experimentation", "Wasteland"), Level("56 Vow", "Forest", "Valley"), Level("8 Titan", "Snow") };
         if (vanillaItems.Count == 0) Vanilla();
         allItemsList = ScriptableObject.CreateInstance<AllItemsList>();
         allItemsList.itemsList.AddRange(vanillaItems);

@@ -32,6 +32,8 @@ namespace LethalLevelLoader
         public int ItemCost;
     }
 
+    /// <summary>A level's tag; the vanilla ones ("Forest", "Valley", ...) stand under the
+    /// "lethal_company" namespace, so settings write them as "lethal_company:forest".</summary>
     public class ContentTag : ScriptableObject
     {
         public string contentTagName;
