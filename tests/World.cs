@@ -37,6 +37,9 @@ public static class World
         [Item Value]
         Burstberry Value Maximum = 60
 
+        [Spawn Chance]
+        Mandrake By Key = Titan:3,Titan:x
+
         [Custom Cooking Recipes]
         Custom Grill Recipes = Aluminium Sheet|Giant Tomato : 2 : 0|3 : 23;2|16;1 : 7
         Custom Oven Recipes = Bread : x : 1 : 16;1 : 5
