@@ -9,8 +9,6 @@ namespace NorteNor.Tests;
 
 public class LoadTests
 {
-    const string path = "Assets/LorrolorCooked/";
-
     /// <summary>The price setting of each furniture piece, by its index in Furniture.asset.</summary>
     static ConfigEntry<int>[] Prices() => new[]
     {
@@ -22,11 +20,7 @@ public class LoadTests
         LorrolorCookedConfig.pantry0Cost,
     };
 
-    static Item[] Seeds() => Plugin.bundle.LoadAsset<AllItemsList>(path + "Asset/Seed.asset").itemsList.ToArray();
-
-    static Item Fertilizer() => Plugin.bundle.LoadAsset<Item>(path + "Asset/Item/Fertilizer0.asset");
-
-    static GameObject[] Bushes() => new[] { 0, 1, 2 }.Select(i => Plugin.bundle.LoadAsset<GameObject>(path + $"Prefab/Forage/Bush{i}.prefab")).ToArray();
+    static GameObject[] Bushes() => new[] { 0, 1, 2 }.Select(i => World.Asset<GameObject>($"Prefab/Forage/Bush{i}.prefab")).ToArray();
 
     [Fact]
     public void LoadRegistersContentThroughLethalLevelLoader()
@@ -36,8 +30,8 @@ public class LoadTests
         var items = Plugin.extMod.ExtendedItems;
         Assert.Equal(78, Plugin.itemList.Count);
         Assert.All(Plugin.itemList, i => Assert.False(items.Single(e => e.Item == i).IsBuyableItem));
-        Assert.All(Seeds(), s => Assert.True(items.Single(e => e.Item == s).IsBuyableItem && s.creditsWorth == 15));
-        Assert.True(items.Single(e => e.Item == Fertilizer()).IsBuyableItem && Fertilizer().creditsWorth == 35);
+        Assert.All(World.Seeds(), s => Assert.True(items.Single(e => e.Item == s).IsBuyableItem && s.creditsWorth == 15));
+        Assert.True(items.Single(e => e.Item == World.Fertilizer()).IsBuyableItem && World.Fertilizer().creditsWorth == 35);
 
         ConfigEntry<int>[] prices = Prices();
         Assert.Equal(21, Plugin.extMod.ExtendedUnlockableItems.Count);
@@ -49,14 +43,14 @@ public class LoadTests
         Assert.All(Bushes(), b => Assert.Contains(b, LethalLevelLoaderNetworkManager.networkPrefabs));
 
         // Seeds are tuned from the settings; the second tomato seed keeps its own rare chance.
-        Seed carrot = Seeds()[0].spawnPrefab.GetComponent<Seed>();
+        Seed carrot = World.Seeds()[0].spawnPrefab.GetComponent<Seed>();
         Assert.Equal((10, 100, 30), (carrot.growChance, carrot.rareChance, carrot.maxValue));
         Assert.Equal(100, Plugin.itemList[41].spawnPrefab.GetComponent<Seed>().rareChance);
         Assert.Equal(5, Plugin.itemList[57].spawnPrefab.GetComponent<Seed>().rareChance);
 
         // Insectophobia and immersion are off here: the queens and the fertilizer keep their looks.
         Assert.Null(Plugin.itemList[28].spawnPrefab.GetComponent<MeshFilter>().sharedMesh);
-        Assert.Single(Fertilizer().spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials);
+        Assert.Single(World.Fertilizer().spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials);
     }
 
     [Fact]
@@ -68,7 +62,7 @@ public class LoadTests
         Assert.Equal(Items(0, 7, 49, 29), Products(Plugin.grinder, 4));
         Assert.Equal(Items(29, 30), Plugin.grinder[3].products);
         Assert.Equal(Items(15, 17, 23, 24), Products(Plugin.blender, 4));
-        Assert.Equal(new[] { Plugin.itemList[57] }.Concat(Seeds()).Concat(Items(76, 77)), Products(Plugin.seeder, 8));
+        Assert.Equal(new[] { Plugin.itemList[57] }.Concat(World.Seeds()).Concat(Items(76, 77)), Products(Plugin.seeder, 8));
         Assert.Equal(Items(12, 58, 3, 2, 72), Products(Plugin.crockpot, 5));
         Assert.Equal(Items(12, 27, 9, 4, 4, 8, 75, 43, 44), Products(Plugin.oven, 9));
         Assert.Equal(Items(12, 11, 10, 13, 45, 46), Products(Plugin.grill, 6));
@@ -89,11 +83,11 @@ public class LoadTests
         World.Begin(null, dawnLib: true);
         Assert.DoesNotContain(Plugin.extMod, PatchedContent.ExtendedMods);
         Assert.Empty(Plugin.extMod.ExtendedItems);
-        foreach (Item item in Plugin.itemList.Concat(Seeds()).Append(Fertilizer()))
+        foreach (Item item in Plugin.itemList.Concat(World.Seeds()).Append(World.Fertilizer()))
         {
             DawnItemInfo info = DawnLib.items[$"NorteNor:{item.name}"];
             Assert.Same(item, info.Item);
-            Assert.Equal(Plugin.itemList.Contains(item) ? null : item == Fertilizer() ? 35 : 15, info.Cost);
+            Assert.Equal(Plugin.itemList.Contains(item) ? null : item == World.Fertilizer() ? 35 : 15, info.Cost);
             Assert.Contains(item.spawnPrefab, DawnLib.networkPrefabs);
         }
         ConfigEntry<int>[] prices = Prices();
@@ -114,16 +108,16 @@ public class LoadTests
     public static void OptionsStart(string[] args)
     {
         World.Begin("[Features]\nINSECTOPHOBIA MODE = true\nDisable Immersion Breaks = true\n", dawnLib: false);
-        Material Look(string name) => Plugin.bundle.LoadAsset<Material>(path + $"Material/{name}.mat");
-        AudioClip squeeze = Plugin.bundle.LoadAsset<AudioClip>(path + "Audio/PlushieSqueeze.ogg");
+        Material Look(string name) => World.Asset<Material>($"Material/{name}.mat");
+        AudioClip squeeze = World.Asset<AudioClip>("Audio/PlushieSqueeze.ogg");
         foreach (var (index, bee, colour) in new[] { (28, "Bee1", "Wax0"), (48, "Bee2", "Veggie0"), (50, "Bee3", "Tomato0") })
         {
             Item queen = Plugin.itemList[index];
-            Assert.Same(Plugin.bundle.LoadAsset<Mesh>(path + "Mesh/fumo0.mesh"), queen.spawnPrefab.GetComponent<MeshFilter>().sharedMesh);
+            Assert.Same(World.Asset<Mesh>("Mesh/fumo0.mesh"), queen.spawnPrefab.GetComponent<MeshFilter>().sharedMesh);
             Assert.Equal(new[] { Look("fumo0"), Look(bee), Look(colour), Look("Beige0"), Look("Fridge0") }, queen.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials);
             Assert.Same(squeeze, queen.spawnPrefab.GetComponent<AudioSource>().clip);
             Assert.True(queen.grabSFX == squeeze && queen.dropSFX == squeeze && queen.twoHandedAnimation);
         }
-        Assert.Equal(new[] { Look("Fertilizer0"), Look("Soil0") }, Fertilizer().spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials);
+        Assert.Equal(new[] { Look("Fertilizer0"), Look("Soil0") }, World.Fertilizer().spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials);
     }
 }

@@ -10,10 +10,6 @@ namespace NorteNor.Tests;
 
 public class RoundTests
 {
-    const string path = "Assets/LorrolorCooked/";
-
-    static Item Vanilla(string name) => StartOfRound.Instance.allItemsList.itemsList.First(i => i.itemName == name);
-
     static List<short> Tags(Item item) => item.spawnPrefab.GetComponent<RalleZoCraft.Ingredient>().ingredient;
 
     static Terminal TerminalWith(int keywords, string text)
@@ -46,13 +42,13 @@ public class RoundTests
     public void RoundStartTagsVanillaItemsAndAddsFertilizer()
     {
         World.Start();
-        Assert.Equal(new short[] { 7, 10 }, Tags(Vanilla("Apple")));
-        Assert.Equal(new short[] { 7, 8 }, Tags(Vanilla("Grapes")));
-        Assert.Equal(new short[] { 2 }, Tags(Vanilla("Meat cube")));
-        Assert.Equal(new short[] { 0 }, Tags(Vanilla("Ear")));
-        Seed bone = Vanilla("Bone").spawnPrefab.GetComponent<Seed>();
+        Assert.Equal(new short[] { 7, 10 }, Tags(World.Vanilla("Apple")));
+        Assert.Equal(new short[] { 7, 8 }, Tags(World.Vanilla("Grapes")));
+        Assert.Equal(new short[] { 2 }, Tags(World.Vanilla("Meat cube")));
+        Assert.Equal(new short[] { 0 }, Tags(World.Vanilla("Ear")));
+        Seed bone = World.Vanilla("Bone").spawnPrefab.GetComponent<Seed>();
         Assert.Equal((-1, 4, 20, 0), (bone.type, bone.useNitrogen, bone.usePhosphorous, bone.usePotassium));
-        Seed bucket = Vanilla("Poop bucket").spawnPrefab.GetComponent<Seed>();
+        Seed bucket = World.Vanilla("Poop bucket").spawnPrefab.GetComponent<Seed>();
         Assert.Equal((-1, 75, 30, 75), (bucket.type, bucket.useNitrogen, bucket.usePhosphorous, bucket.usePotassium));
         Assert.Contains("Invalid fertilizer config input! Skipping.", World.Log);
     }
@@ -61,9 +57,9 @@ public class RoundTests
     public void ForageIsWeightedOntoLevelsAndLandsWithThem()
     {
         World.Start();
-        var burst = Plugin.bundle.LoadAsset<SpawnableOutsideObject>(path + "Asset/Hazard/Bush0.asset");
-        var mandrake = Plugin.bundle.LoadAsset<SpawnableOutsideObject>(path + "Asset/Hazard/Bush2.asset");
-        var anglow = Plugin.bundle.LoadAsset<IndoorMapHazardType>(path + "Asset/Hazard/Bush1.asset");
+        var burst = World.Asset<SpawnableOutsideObject>("Asset/Hazard/Bush0.asset");
+        var mandrake = World.Asset<SpawnableOutsideObject>("Asset/Hazard/Bush2.asset");
+        var anglow = World.Asset<IndoorMapHazardType>("Asset/Hazard/Bush1.asset");
         float[] Weights(SelectableLevel level, SpawnableOutsideObject bush) => level.spawnableOutsideObjects.Where(s => s.spawnableObject == bush).Select(s => s.randomAmount.Evaluate(0)).ToArray();
         SelectableLevel[] levels = StartOfRound.Instance.levels;
         Assert.Equal(new[] { "Experimentation", "Vow", "Titan" }, PatchedContent.ExtendedLevels.Select(l => l.NumberlessPlanetName));
@@ -108,15 +104,15 @@ public class RoundTests
         Transform fridge = StartOfRound.Instance.unlockablesList.unlockables[30].prefabObject.transform;
         Assert.NotNull(fridge.Find("FridgeStack(Clone)"));
         Assert.NotNull(fridge.Find("FridgeBody/FridgeDoorBottom/FridgeStack0"));
-        Assert.Contains((short)28, Tags(Vanilla("Cookie pan")));
-        Assert.Contains((short)21, Tags(Vanilla("Hive")));
-        Assert.Contains((short)71, Tags(Vanilla("Egg")));
-        Assert.Contains((short)72, Tags(Vanilla("Red soda")));
-        Assert.Contains(Vanilla("Ear"), Plugin.fishInt);
-        Assert.Contains(Vanilla("Hand"), Plugin.fishInt);
-        Item soda = Vanilla("Red soda");
+        Assert.Contains((short)28, Tags(World.Vanilla("Cookie pan")));
+        Assert.Contains((short)21, Tags(World.Vanilla("Hive")));
+        Assert.Contains((short)71, Tags(World.Vanilla("Egg")));
+        Assert.Contains((short)72, Tags(World.Vanilla("Red soda")));
+        Assert.Contains(World.Vanilla("Ear"), Plugin.fishInt);
+        Assert.Contains(World.Vanilla("Hand"), Plugin.fishInt);
+        Item soda = World.Vanilla("Red soda");
         Assert.Same(soda, Plugin.instance.unlockList[7].prefabObject.transform.Find("ObjectPlacements/Anim0/Door0/Soda0").GetComponent<RalleZoCraft.Stack>().item);
-        Assert.Same(soda.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials[0].mainTexture, Plugin.bundle.LoadAsset<Material>(path + "Material/Soda0.mat").mainTexture);
+        Assert.Same(soda.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials[0].mainTexture, World.Asset<Material>("Material/Soda0.mat").mainTexture);
 
         GameObject planter = Host.Buy(2);
         Assert.Contains(planter.GetComponent<Plot>(), HarmonyPatches.growers);
@@ -131,9 +127,9 @@ public class RoundTests
         World.Start();
         foreach (string name in new[] { "Body", "Maneater" })
         {
-            GameObject spawned = Object.Instantiate(Vanilla(name).spawnPrefab);
+            GameObject spawned = Object.Instantiate(World.Vanilla(name).spawnPrefab);
             Assert.Equal(new short[] { 0 }, spawned.GetComponent<RalleZoCraft.Ingredient>().ingredient);
-            Assert.Null(Vanilla(name).spawnPrefab.GetComponent<RalleZoCraft.Ingredient>());
+            Assert.Null(World.Vanilla(name).spawnPrefab.GetComponent<RalleZoCraft.Ingredient>());
             Object.Destroy(spawned);
         }
     }

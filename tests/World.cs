@@ -7,6 +7,7 @@ using System.Threading;
 using GameNetcodeStuff;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -67,7 +68,28 @@ public static class World
         return folder;
     }
 
+    public static T Asset<T>(string name) where T : Object => Plugin.bundle.LoadAsset<T>("Assets/LorrolorCooked/" + name);
+
+    public static Item[] Seeds() => Asset<AllItemsList>("Asset/Seed.asset").itemsList.ToArray();
+
+    public static Item Fertilizer() => Asset<Item>("Asset/Item/Fertilizer0.asset");
+
+    public static Item Vanilla(string name) => StartOfRound.Instance.allItemsList.itemsList.First(i => i.itemName == name);
+
     public static T[] Under<T>(Component parent) => parent.GetComponentsInChildren<T>(true);
+
+    public static void Hours(int count)
+    {
+        for (int hour = 0; hour < count; hour++) TimeOfDay.Instance.OnHourChanged();
+    }
+
+    /// <summary>Passes hours, at most the given count, until the condition holds.</summary>
+    public static void HoursUntil(Func<bool> done, int most = 300)
+    {
+        for (int hour = 0; hour < most && !done(); hour++) TimeOfDay.Instance.OnHourChanged();
+    }
+
+    public static void Day() => TimeOfDay.Instance.OnDayChanged();
 
     /// <summary>Waits, in real time and bounded, for the wine rack's delayed work.</summary>
     public static void WaitFor(Func<bool> done)
