@@ -46,7 +46,7 @@ public class Fisher : GrabbableObject
             {
                 if (AimGame.Instance.hit)
                 {
-                    SpawnItemServerRpc(bobber.transform.position.x, bobber.transform.position.y, bobber.transform.position.z);
+                    SpawnItemServerRpc(bobber.transform.position.x, bobber.transform.position.y, bobber.transform.position.z, playerHeldBy.isInsideFactory);
                 }
                 SetBaitServerRpc((short)(baitAmount-1), baitMulti);
                 AimGame.Instance.game.SetActive(false);
