@@ -6,6 +6,8 @@ namespace NorteNor
 {
     public class AnglowBerry : Forage, IHittable
     {
+        internal static new short grow0, grow1;
+
         /// <summary>
         /// Four hits burst the plant; RegenClientRpc sets it back to 4 when it regrows.
         /// </summary>

@@ -6,6 +6,8 @@ namespace NorteNor
 {
     public class BurstBerry : Forage
     {
+        internal static new short grow0, grow1, maxValue1;
+
         public override void Boom()
         {
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, 3, layerMask, QueryTriggerInteraction.Collide);

@@ -11,6 +11,8 @@ namespace NorteNor;
 
 public class GenericForage : Forage
 {
+    internal static new short grow0, maxValue1;
+
     internal override void Produce()
     {
         // Rolls 0 to 98, so grow0 is a percent chance; at most one spawn1 item until grown is

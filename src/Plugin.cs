@@ -194,19 +194,17 @@ namespace NorteNor
             Rack.propsMask = LayerMask.GetMask("Props");
             Forage.layerMask = LayerMask.GetMask("Player", "Enemies");
 
-            // These fields are static, so every later assignment to the same field replaces the
-            // value set before it.
             Forage.maxValue0 = (short)LorrolorCookedConfig.burstBerry0Max.Value;
-            Forage.maxValue1 = (short)LorrolorCookedConfig.burstBerry1Max.Value;
-            Forage.grow0 = (short)LorrolorCookedConfig.burstBerryGrow0.Value;
-            Forage.grow1 = (short)LorrolorCookedConfig.burstBerryGrow1.Value;
+            BurstBerry.maxValue1 = (short)LorrolorCookedConfig.burstBerry1Max.Value;
+            BurstBerry.grow0 = (short)LorrolorCookedConfig.burstBerryGrow0.Value;
+            BurstBerry.grow1 = (short)LorrolorCookedConfig.burstBerryGrow1.Value;
 
             Forage.maxValue1 = (short)LorrolorCookedConfig.anglowBerry0Max.Value;
-            Forage.grow0 = (short)LorrolorCookedConfig.anglowBerryGrow0.Value;
-            Forage.grow1 = (short)LorrolorCookedConfig.anglowBerryGrow1.Value;
+            AnglowBerry.grow0 = (short)LorrolorCookedConfig.anglowBerryGrow0.Value;
+            AnglowBerry.grow1 = (short)LorrolorCookedConfig.anglowBerryGrow1.Value;
 
-            Forage.maxValue1 = (short)LorrolorCookedConfig.mandrake1Max.Value;
-            Forage.grow0 = (short)LorrolorCookedConfig.mandrakeGrow0.Value;
+            GenericForage.maxValue1 = (short)LorrolorCookedConfig.mandrake1Max.Value;
+            GenericForage.grow0 = (short)LorrolorCookedConfig.mandrakeGrow0.Value;
         }
 
         [HarmonyPostfix]
