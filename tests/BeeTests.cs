@@ -80,22 +80,12 @@ public class BeeTests
         Object.Destroy(box.gameObject);
     }
 
-    static EnemyAI Swarm<T>() where T : EnemyAI
-    {
-        var swarm = new GameObject("Swarm") { layer = 19 };
-        swarm.AddComponent<NetworkObject>();
-        T ai = swarm.AddComponent<T>();
-        swarm.AddComponent<Collider>();
-        swarm.AddComponent<EnemyAICollisionDetect>().mainScript = ai;
-        return ai;
-    }
-
     [Fact]
     public void BeeSmokerTurnsASwarmIntoAQueen()
     {
         World.Start();
         GrabbableObject smoker = Host.Hold(Plugin.itemList[16]);
-        foreach (var (swarm, queen) in new[] { (Swarm<RedLocustBees>(), Plugin.itemList[28]), (Swarm<ButlerBeesEnemyAI>(), Plugin.itemList[50]) })
+        foreach (var (swarm, queen) in new (EnemyAI, Item)[] { (World.Enemy<RedLocustBees>(Vector3.zero), Plugin.itemList[28]), (World.Enemy<ButlerBeesEnemyAI>(Vector3.zero), Plugin.itemList[50]) })
         {
             smoker.gameObject.SendMessage("OnTriggerEnter", swarm.GetComponent<Collider>());
             Assert.True(swarm == null);
@@ -105,9 +95,9 @@ public class BeeTests
             Object.Destroy(caught.gameObject);
         }
 
-        EnemyAI other = Swarm<EnemyAI>();
+        EnemyAI other = World.Enemy<EnemyAI>(Vector3.zero);
         smoker.gameObject.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
-        EnemyAI bees = Swarm<RedLocustBees>();
+        EnemyAI bees = World.Enemy<RedLocustBees>(Vector3.zero);
         NetworkManager.Singleton.IsHost = false;
         smoker.gameObject.SendMessage("OnTriggerEnter", bees.GetComponent<Collider>());
         NetworkManager.Singleton.IsHost = true;

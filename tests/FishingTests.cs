@@ -23,7 +23,9 @@ public class FishingTests
         Bobber bobber = Cast(rod);
         bobber.gameObject.SendMessage("OnTriggerEnter", water);
         Assert.True(bobber.GetComponent<Rigidbody>().isKinematic);
+        float landed = Time.time;
         for (int i = 0; i < 40 && !bobber.isBiting; i++) Time.Step(0.5f);
+        Assert.InRange(Time.time - landed, 5f, 15.6f);
         Assert.True(bobber.isBiting && AimGame.Instance.game.activeSelf);
         Assert.Equal(567580192, rod.anim.stateHash);
         return bobber;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Unity.Netcode;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -47,17 +46,6 @@ public class ForageTests
         Assert.Empty(HarmonyPatches.forage);
     }
 
-    static EnemyAI Enemy(Vector3 at, bool owned)
-    {
-        var body = new GameObject("Enemy") { layer = 19 };
-        body.transform.position = at;
-        body.AddComponent<NetworkObject>().OwnerClientId = owned ? 0ul : 1ul;
-        var ai = body.AddComponent<EnemyAI>();
-        body.AddComponent<Collider>();
-        body.AddComponent<EnemyAICollisionDetect>().mainScript = ai;
-        return ai;
-    }
-
     [Fact]
     public void BurstsHurtThePlayerOnceAndOwnedEnemiesInRange()
     {
@@ -69,7 +57,7 @@ public class ForageTests
         foreach (var (bush, cause, scale) in new[] { (burst, CauseOfDeath.Inertia, 1.5f), (lure, CauseOfDeath.Mauling, 2.5f) })
         {
             Vector3 at = bush.transform.position;
-            EnemyAI near = Enemy(at + new Vector3(2, 0, 0), true), far = Enemy(at + new Vector3(10, 0, 0), true), foreign = Enemy(at + new Vector3(1, 0, 0), false);
+            EnemyAI near = World.Enemy<EnemyAI>(at + new Vector3(2, 0, 0)), far = World.Enemy<EnemyAI>(at + new Vector3(10, 0, 0)), foreign = World.Enemy<EnemyAI>(at + new Vector3(1, 0, 0), owned: false);
             player.transform.position = at + new Vector3(50, 0, 0);
             bush.Boom();
             Assert.Equal(100, player.health);

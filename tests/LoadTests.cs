@@ -78,7 +78,7 @@ public class LoadTests
     [Fact]
     public void WithDawnLibTheContentIsDefinedThere() => World.RunChild(nameof(DawnLibStart));
 
-    public static void DawnLibStart(string[] args)
+    internal static void DawnLibStart(string[] args)
     {
         World.Begin(null, dawnLib: true);
         Assert.DoesNotContain(Plugin.extMod, PatchedContent.ExtendedMods);
@@ -105,7 +105,7 @@ public class LoadTests
     [Fact]
     public void InsectophobiaAndImmersionChangeTheLooks() => World.RunChild(nameof(OptionsStart));
 
-    public static void OptionsStart(string[] args)
+    internal static void OptionsStart(string[] args)
     {
         World.Begin("[Features]\nINSECTOPHOBIA MODE = true\nDisable Immersion Breaks = true\n", dawnLib: false);
         Material Look(string name) => World.Asset<Material>($"Material/{name}.mat");

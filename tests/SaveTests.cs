@@ -48,7 +48,7 @@ public class SaveTests
         GameNetworkManager.Instance.currentSaveFileName = "LCSaveFile1";
     }
 
-    public static void RestartAndLoad(string[] args)
+    internal static void RestartAndLoad(string[] args)
     {
         World.Begin(null, dawnLib: false, folder: args[0]);
         GameNetworkManager.Instance.currentSaveFileName = "RestartSave";
@@ -112,7 +112,7 @@ public class SaveTests
     [Fact]
     public void WithTheSaveSystemOffNothingIsWrittenOrRead() => World.RunChild(nameof(SaveOffStart));
 
-    public static void SaveOffStart(string[] args)
+    internal static void SaveOffStart(string[] args)
     {
         World.Begin("[Features]\nEnable Save System = false\n", dawnLib: false);
         string file = GameNetworkManager.Instance.currentSaveFileName;

@@ -91,6 +91,19 @@ public static class World
 
     public static void Day() => TimeOfDay.Instance.OnDayChanged();
 
+    /// <summary>An enemy as the game builds one: on the enemy layer, with a collider that leads to
+    /// its AI; owned by this peer or by another.</summary>
+    public static T Enemy<T>(Vector3 at, bool owned = true) where T : EnemyAI
+    {
+        var body = new GameObject("Enemy") { layer = 19 };
+        body.transform.position = at;
+        body.AddComponent<Unity.Netcode.NetworkObject>().OwnerClientId = owned ? 0ul : 1ul;
+        T ai = body.AddComponent<T>();
+        body.AddComponent<Collider>();
+        body.AddComponent<EnemyAICollisionDetect>().mainScript = ai;
+        return ai;
+    }
+
     /// <summary>Waits, in real time and bounded, for the wine rack's delayed work.</summary>
     public static void WaitFor(Func<bool> done)
     {
@@ -110,7 +123,7 @@ public static class World
         }
     }
 
-    /// <summary>Runs a public static method of the tests in a child process; it fails the test on a
+    /// <summary>Runs an internal static method of the tests in a child process; it fails the test on a
     /// failed assertion there.</summary>
     public static string RunChild(string method, params string[] args)
     {
@@ -126,7 +139,7 @@ public static class World
 
     public static int Main(string[] args)
     {
-        var method = typeof(World).Assembly.GetTypes().SelectMany(t => t.GetMethods()).Single(m => m.IsStatic && m.Name == args[0]);
+        var method = typeof(World).Assembly.GetTypes().SelectMany(t => t.GetMethods(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)).Single(m => m.Name == args[0]);
         try
         {
             method.Invoke(null, new object[] { args[1..] });

@@ -45,7 +45,6 @@ namespace BepInEx
     public class PluginInfo
     {
         public BepInPlugin Metadata { get; internal set; }
-        public BaseUnityPlugin Instance { get; internal set; }
     }
 
     public static class Paths
@@ -104,7 +103,7 @@ namespace BepInEx.Bootstrap
             log.LogInfo($"Loading [{metadata.Name} {metadata.Version}]");
             try
             {
-                info.Instance = (BaseUnityPlugin)new GameObject(metadata.Name).AddComponent(type);
+                new GameObject(metadata.Name).AddComponent(type);
             }
             catch (Exception e)
             {

@@ -20,12 +20,12 @@ namespace Unity.Netcode
     {
         public static NetworkManager Singleton { get; private set; }
 
-        public bool IsHost, IsServer, IsClient;
+        public bool IsHost, IsServer;
         public ulong LocalClientId;
 
         private void Awake() => Singleton = this;
 
-        public bool StartHost() => IsHost = IsServer = IsClient = true;
+        public bool StartHost() => IsHost = IsServer = true;
     }
 
     public class NetworkObject : MonoBehaviour

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => !Dead(o);
-
         public override bool Equals(object other) => other is Object o ? this == o : other is null && Dead(this);
 
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
