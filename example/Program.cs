@@ -76,12 +76,16 @@ public static class Host
         // The ship's furniture is placed before the save is read back, as the game does.
         GameObject planter = Buy(2);
         StartOfRound.Instance.LoadAttachedVehicle();
-        Item seed = NorteNor.Plugin.bundle.LoadAsset<AllItemsList>("Assets/LorrolorCooked/Asset/Seed.asset").itemsList[0];
-        Hold(seed);
-        planter.SendMessage("PlantSeed", player);
-        Hold(NorteNor.Plugin.bundle.LoadAsset<Item>("Assets/LorrolorCooked/Asset/Item/Fertilizer0.asset"));
-        planter.SendMessage("PlantSeed", player);
-        if (player.isHoldingObject) player.DespawnHeldObject();
+        string Shown() => string.Join(", ", planter.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name));
+        if (planter.transform.childCount > 0) Console.WriteLine($"Planter restored from the save, showing {Shown()}");
+        else
+        {
+            Console.WriteLine("Planting carrot seeds with fertilizer");
+            Hold(NorteNor.Plugin.bundle.LoadAsset<AllItemsList>("Assets/LorrolorCooked/Asset/Seed.asset").itemsList[0]);
+            planter.SendMessage("PlantSeed", player);
+            Hold(NorteNor.Plugin.bundle.LoadAsset<Item>("Assets/LorrolorCooked/Asset/Item/Fertilizer0.asset"));
+            planter.SendMessage("PlantSeed", player);
+        }
 
         SelectableLevel level = StartOfRound.Instance.levels[1];
         RoundManager.Instance.LoadNewLevel(1, level);
@@ -91,7 +95,7 @@ public static class Host
         Console.WriteLine($"After 12 hours: {props.GetComponentsInChildren<GrabbableObject>().Length} forage items grown");
         TimeOfDay.Instance.OnDayChanged();
         for (int hour = 0; hour < 12; hour++) TimeOfDay.Instance.OnHourChanged();
-        Console.WriteLine($"Planter: {planter.GetComponent<InteractTrigger>().hoverTip.Replace('\n', ' ')}; showing {string.Join(", ", planter.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name))}");
+        Console.WriteLine($"After a day and 12 hours the planter shows {Shown()} ({planter.GetComponent<InteractTrigger>().hoverTip.Replace('\n', ' ')})");
         GameNetworkManager.Instance.SaveGame();
         Console.WriteLine($"Settings: {Paths.ConfigPath}; save: {Path.Combine(ES3File.folder, GameNetworkManager.Instance.currentSaveFileName)}");
     }
