@@ -29,16 +29,14 @@ namespace RalleZoCraft
             PatchedContent.RegisterExtendedMod(mod);
         }
 
-        public static Recipe RegisterRecipe(List<Recipe> list, Item product, short[][] ingredients, short[] tools, short minQuantity, short maxQuantity, short productAmount, short priority, short valueMinimum = 10, float valueMultiplier = 0.25f)
+        public static void RegisterRecipe(List<Recipe> list, Item product, short[][] ingredients, short[] tools, short minQuantity, short maxQuantity, short productAmount, short priority, short valueMinimum = 10, float valueMultiplier = 0.25f)
             => RegisterRecipe(list, new[] { product }, ingredients, tools, minQuantity, maxQuantity, productAmount, priority, valueMinimum, valueMultiplier);
 
         /// <summary>Stores a recipe in the given list: its products, the ingredient id and amount
         /// pairs, the tool ids, the input quantities, how many it makes, its priority and value.</summary>
-        public static Recipe RegisterRecipe(List<Recipe> list, Item[] products, short[][] ingredients, short[] tools, short minQuantity, short maxQuantity, short productAmount, short priority, short valueMinimum = 10, float valueMultiplier = 0.25f)
+        public static void RegisterRecipe(List<Recipe> list, Item[] products, short[][] ingredients, short[] tools, short minQuantity, short maxQuantity, short productAmount, short priority, short valueMinimum = 10, float valueMultiplier = 0.25f)
         {
-            var recipe = new Recipe { products = products, ingredients = ingredients, tools = tools, minQuantity = minQuantity, maxQuantity = maxQuantity, productAmount = productAmount, priority = priority, valueMinimum = valueMinimum, valueMultiplier = valueMultiplier };
-            list.Add(recipe);
-            return recipe;
+            list.Add(new Recipe { products = products, ingredients = ingredients, tools = tools, minQuantity = minQuantity, maxQuantity = maxQuantity, productAmount = productAmount, priority = priority, valueMinimum = valueMinimum, valueMultiplier = valueMultiplier });
         }
     }
 

@@ -50,15 +50,7 @@ namespace UnityEngine
             if (!InScene || !activeInHierarchy) return;
             var woken = new List<Component>();
             Collect(this, woken);
-            foreach (Component c in woken)
-            {
-                if (!c.awoken)
-                {
-                    c.awoken = true;
-                    Send(c, "Awake");
-                }
-                Send(c, "OnEnable");
-            }
+            foreach (Component c in woken) c.Awaken();
             foreach (Component c in woken) c.Begin();
         }
 
@@ -84,9 +76,7 @@ namespace UnityEngine
             Attach(c);
             if (InScene && activeInHierarchy)
             {
-                c.awoken = true;
-                Send(c, "Awake");
-                Send(c, "OnEnable");
+                c.Awaken();
                 c.Begin();
             }
             return c;
@@ -174,6 +164,16 @@ namespace UnityEngine
         public Transform transform => go.transform;
 
         public override string name { get => go.name; set => go.name = value; }
+
+        internal void Awaken()
+        {
+            if (!awoken)
+            {
+                awoken = true;
+                GameObject.Send(this, "Awake");
+            }
+            GameObject.Send(this, "OnEnable");
+        }
 
         internal void Begin()
         {

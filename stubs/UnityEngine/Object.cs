@@ -100,7 +100,7 @@ namespace UnityEngine
 
         /// <summary>Copies what Unity serializes: public or [SerializeField] fields holding values,
         /// strings, Unity objects, or arrays and lists of them.</summary>
-        internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (var field in SerializedFields(from.GetType()))
             {
@@ -108,7 +108,7 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<System.Reflection.FieldInfo> SerializedFields(Type type)
+        static IEnumerable<System.Reflection.FieldInfo> SerializedFields(Type type)
         {
             for (; type != null; type = type.BaseType)
             {
