@@ -9,7 +9,8 @@ namespace NorteNor
         internal static new short grow0, grow1;
 
         /// <summary>
-        /// Four hits burst the plant; RegenClientRpc sets it back to 4 when it regrows.
+        /// Four hits burst the plant; HitClientRpc shares each hit's count with every client, and
+        /// RegenClientRpc sets it back to 4 when it regrows.
         /// </summary>
         short hp = 4;
 
@@ -25,6 +26,7 @@ namespace NorteNor
             }
 
             hp--;
+            HitServerRpc(hp);
 
             if (hp == 0)
             {
@@ -50,6 +52,8 @@ namespace NorteNor
             // Guards so only one local player is damaged per burst even if several of its
             // colliders overlap.
             bool flag = false;
+            // An enemy with several colliders is hit once.
+            var enemies = new System.Collections.Generic.HashSet<EnemyAI>();
 
             foreach (Collider col in colliders)
             {
@@ -67,8 +71,8 @@ namespace NorteNor
                     EnemyAICollisionDetect enemyAICollisionDetect = col.GetComponentInChildren<EnemyAICollisionDetect>();
 
                     // Only the owner of an enemy applies the hit, so it is not counted once per
-                    // client.
-                    if (enemyAICollisionDetect != null && enemyAICollisionDetect.mainScript.IsOwner)
+                    // client, nor once per collider.
+                    if (enemyAICollisionDetect != null && enemyAICollisionDetect.mainScript.IsOwner && enemies.Add(enemyAICollisionDetect.mainScript))
                     {
                         enemyAICollisionDetect.mainScript.HitEnemyOnLocalClient(3, default, null, false);
                         enemyAICollisionDetect.mainScript.HitFromExplosion(distance * 2.5f);
@@ -137,6 +141,18 @@ namespace NorteNor
         void RegenClientRpc()
         {
             hp = 4;
+        }
+
+        [ServerRpc(RequireOwnership = false)]
+        void HitServerRpc(short left)
+        {
+            HitClientRpc(left);
+        }
+
+        [ClientRpc]
+        void HitClientRpc(short left)
+        {
+            hp = left;
         }
 
         void Start()

@@ -257,6 +257,8 @@ namespace NorteNor
 
             if (IsHost)
             {
+                queenSync.Value = false;
+                hiveSync.Value = 0;
                 queenIndex = -1;
                 hiveIndex = new short[] { -1, -1, -1 };
                 queenValue = 0;

@@ -13,6 +13,8 @@ namespace NorteNor
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, 3, layerMask, QueryTriggerInteraction.Collide);
             PlayerControllerB controller = null;
             bool hit = false;
+            // An enemy with several colliders is hit once.
+            var enemies = new System.Collections.Generic.HashSet<EnemyAI>();
             foreach (var item in hitColliders)
             {
                 float dist = Vector3.Distance(transform.position, item.transform.position);
@@ -24,7 +26,7 @@ namespace NorteNor
                 else if (item.gameObject.layer == 19)
                 {
                     EnemyAICollisionDetect enemy = item.GetComponentInChildren<EnemyAICollisionDetect>();
-                    if (enemy != null && enemy.mainScript.IsOwner)
+                    if (enemy != null && enemy.mainScript.IsOwner && enemies.Add(enemy.mainScript))
                     {
                         enemy.mainScript.HitEnemyOnLocalClient(3);
                         enemy.mainScript.HitFromExplosion((float)(dist * 1.5));

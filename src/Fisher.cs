@@ -151,6 +151,7 @@ public class Fisher : GrabbableObject
         if (bobber != null)
         {
             Destroy(bobber.gameObject);
+            AimGame.Instance.game.SetActive(false);
         }
 
         anim.Play(lose);
@@ -162,6 +163,7 @@ public class Fisher : GrabbableObject
         if (bobber != null)
         {
             Destroy(bobber.gameObject);
+            AimGame.Instance.game.SetActive(false);
         }
 
         anim.Play(lose);

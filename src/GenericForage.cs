@@ -15,9 +15,9 @@ public class GenericForage : Forage
 
     internal override void Produce()
     {
-        // Rolls 0 to 98, so grow0 is a percent chance; at most one spawn1 item until grown is
+        // Rolls 0 to 99, so grow0 is a percent chance; at most one spawn1 item until grown is
         // cleared.
-        if (grown || Random.Range(0, 99) > grow0) return;
+        if (grown || Random.Range(0, 100) >= grow0) return;
         var cur = Instantiate(spawn1, transform.position, transform.rotation, transform);
         cur.GetComponent<NetworkObject>().Spawn();
         SpawnItemClientRpc(cur.GetComponent<NetworkObject>(), Random.Range(maxValue1/2, maxValue1));

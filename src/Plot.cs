@@ -160,6 +160,7 @@ public class Plot : Grower
 			// Items missing from itemList store -1, which Age reads as an empty plot.
 			produceIndex = (short)Plugin.itemList.IndexOf(produce);
 			produceRare = seed.produceRare;
+			produceRareIndex = -1;
 			if(produceRare != null)
 			{
 				produceRareIndex = (short)Plugin.itemList.IndexOf(produceRare);

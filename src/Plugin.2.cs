@@ -14,6 +14,7 @@ namespace NorteNor
 {
     [BepInPlugin(GUID, NAME, VERSION)]
     [BepInDependency("com.github.teamxiaolan.dawnlib", BepInDependency.DependencyFlags.SoftDependency)]
+    [BepInDependency("RalleZo.Craft")]
     public class Plugin : BaseUnityPlugin
     {
         private const string GUID = "ObleDor.FarmAndCook";
@@ -75,9 +76,9 @@ namespace NorteNor
             extMod = bundle.LoadAsset<ExtendedMod>("Assets/LorrolorCooked/LorrolorCooked.asset");
             Item[] seedArray = bundle.LoadAsset<AllItemsList>("Assets/LorrolorCooked/Asset/Seed.asset").itemsList.ToArray();
 
-            // These lists mix this mod's items with RalleZoCraft's list, so that plugin must have
-            // filled its itemList before this Awake runs. The capacities match the entry counts, 7
-            // and 5.
+            // These lists mix this mod's items with RalleZoCraft's list; the dependency above has
+            // that plugin fill its itemList before this Awake runs. The capacities match the entry
+            // counts, 7 and 5.
             fishExt = new List<Item>(7)
             {
                 RalleZoCraft.Plugin.itemList[4], RalleZoCraft.Plugin.itemList[8], itemList[35], itemList[36], Plugin.itemList[55], Plugin.itemList[56], Plugin.itemList[73]
@@ -133,22 +134,25 @@ namespace NorteNor
                 NoBug(itemList[48], plushMesh, [furMat[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Bee2.mat"), bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Veggie0.mat"), furMat[1], furMat[2]], squeeze);
                 NoBug(itemList[50], plushMesh, [furMat[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Bee3.mat"), bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Tomato0.mat"), furMat[1], furMat[2]], squeeze);
             }
-            // If the first pass throws, alt is cleared and the whole item list is registered again
-            // through LethalLevelLoader. Every later Item and Unlockable call then uses that
-            // loader too, as does the final RegisterExtendedMod.
+            // If the first pass throws, the error is logged, alt is cleared and the items not yet
+            // registered go through LethalLevelLoader. Every later Item and Unlockable call then
+            // uses that loader too, as does the final RegisterExtendedMod.
+            int defined = 0;
             try
             {
                 foreach (Item item in itemList)
                 {
                     Item(item);
+                    defined++;
                 }
             }
-            catch
+            catch (System.Exception e)
             {
+                mls.LogError($"Issue while registering items, registering the rest through LethalLevelLoader: {e}");
                 // Clearing alt here also sends the seeds, fertilizer and all furniture below to
                 // extMod, so the check at the end registers extMod.
                 alt = false;
-                foreach (Item item in itemList)
+                foreach (Item item in itemList.GetRange(defined, itemList.Count - defined))
                 {
                     Item(item);
                 }

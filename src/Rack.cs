@@ -51,14 +51,14 @@ namespace NorteNor
             {
                 // Since we can't detect an object that is in the network space at the spawn of this object a preemptive check
                 // is done to see if the object resides within the boundaries of the planter.
-                Collider[] hitColliders = Physics.OverlapBox(transform.TransformPoint(col.center) + col.center, (col.size / 2), transform.rotation, propsMask);
+                Collider[] hitColliders = Physics.OverlapBox(transform.TransformPoint(col.center), (col.size / 2), transform.rotation, propsMask);
 
                 // Loop through the collider instances adding the benefiting items to the planter.
                 for (int i = 0; i < hitColliders.Length; i++)
                 {
-                    // Items are taken only while the rack is not full, but index is not updated
-                    // inside this loop, so one pass can parent more items than there are slots.
-                    if (hitColliders[i].gameObject.layer == 6 && index.Value != storage && hitColliders[i].TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains((short)11))
+                    // Items are taken only while the rack's children, which are its items, leave a
+                    // slot free, so one pass parents no more items than there are slots.
+                    if (hitColliders[i].gameObject.layer == 6 && transform.childCount < storage && hitColliders[i].TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains((short)11))
                     {
                         // Parenting here is local to this client; positions are only agreed across
                         // players once PlaceClientRpc runs.
@@ -87,7 +87,11 @@ namespace NorteNor
             }
 
             // When done update the networked index validation count and proceed to plant placement synnchronization.
-            index.Value = slot;
+            // Only the server may write it; a client gets the count from the server.
+            if (IsServer)
+            {
+                index.Value = slot;
+            }
         }
 
         /// <summary>Method call is ran to increment value of all items in the planter if it can and does so client-side.</summary>

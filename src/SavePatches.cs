@@ -161,6 +161,12 @@ namespace NorteNor
                 List<Apiary> apiaryList = new List<Apiary>();
                 foreach (Grower g in HarmonyPatches.growers)
                 {
+                    // Destroyed growers are skipped as in the save loop, so saved entries are
+                    // matched to living growers only.
+                    if (g == null)
+                    {
+                        continue;
+                    }
                     if (typeof(Plot) == g.GetType())
                     {
                         plotList.Add((Plot)g);
