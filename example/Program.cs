@@ -24,7 +24,8 @@ public static class Host
     {
         Paths.ConfigPath = Path.Combine(folder, "config");
         ES3File.folder = Path.Combine(folder, "saves");
-        Type[] plugins = { typeof(RalleZoCraft.Plugin), typeof(NorteNor.Plugin) };
+        // In the order the plugins folder gives them: the chainloader loads each one's dependencies first.
+        Type[] plugins = { typeof(NorteNor.Plugin), typeof(RalleZoCraft.Plugin) };
         Chainloader.Load(dawnLib ? plugins.Prepend(typeof(DawnPlugin)).ToArray() : plugins);
     }
 

@@ -72,10 +72,11 @@ public class BeeTests
         Assert.Equal(0, made[0].scrapValue);
         Assert.False(made[0].GetComponent<Bee>().harvest.activeSelf);
 
-        // A vanilla hive gives a queen and a frame at once.
+        // A vanilla hive gives a queen and a frame at once; a joining client reads the same count.
         Host.Hold(World.Vanilla("Hive"), 50);
         box.Place(World.Player);
         Assert.True(box.queen && box.hives == 1 && box.queenIndex == 0);
+        Assert.Equal((true, (short)1), (box.queenSync.Value, box.hiveSync.Value));
         Assert.InRange(box.queenValue, 5, 19);
         Object.Destroy(box.gameObject);
     }

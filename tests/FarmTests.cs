@@ -124,14 +124,27 @@ public class FarmTests
     public void WineRackTakesDrinksIntoItsSlotsAndAgesThem()
     {
         World.Start();
+        // Seven bottles lie in the ship where the rack is placed: it takes in as many as it has slots.
+        var lying = new List<GrabbableObject>();
+        for (int i = 0; i < 7; i++)
+        {
+            lying.Add(Host.Hold(Plugin.itemList[18], 30));
+            World.Player.DiscardHeldObject();
+        }
         Rack rack = Host.Buy(13).GetComponent<Rack>();
         World.WaitFor(() => rack.index.Value != -1);
+        Assert.Equal(rack.place, lying.Take(6).Select(b => b.targetFloorPosition));
+        Assert.Equal(6, rack.transform.childCount);
+        Assert.Same(StartOfRound.Instance.elevatorTransform, lying[6].transform.parent);
+        // Four are taken off again, which frees their slots.
+        foreach (GrabbableObject taken in lying.Skip(2)) Object.Destroy(taken.gameObject);
+
         GrabbableObject bread = Host.Hold(Plugin.itemList[8]);
         rack.Place(World.Player);
         Assert.Same(bread, World.Player.currentlyHeldObjectServer);
         World.Player.DespawnHeldObject();
 
-        var bottles = new List<GrabbableObject>();
+        var bottles = lying.Take(2).ToList();
         for (int slot = 0; slot < 2; slot++)
         {
             GrabbableObject wine = Host.Hold(Plugin.itemList[18], 30);
@@ -143,18 +156,19 @@ public class FarmTests
         }
 
         var gained = new HashSet<GrabbableObject>();
-        for (int hour = 0; hour < 200 && gained.Count < 2; hour++)
+        for (int hour = 0; hour < 200 && gained.Count < bottles.Count; hour++)
         {
             int[] before = bottles.Select(b => b.scrapValue).ToArray();
             TimeOfDay.Instance.OnHourChanged();
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < bottles.Count; i++)
             {
                 Assert.InRange(bottles[i].scrapValue - before[i], 0, LorrolorCookedConfig.alcoholMax.Value - 1);
                 if (bottles[i].scrapValue > before[i]) gained.Add(bottles[i]);
             }
         }
-        Assert.Equal(2, gained.Count);
+        Assert.Equal(bottles.Count, gained.Count);
         Object.Destroy(rack.gameObject);
+        Object.Destroy(lying[6].gameObject);
     }
 
     [Fact]

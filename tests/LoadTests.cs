@@ -26,6 +26,7 @@ public class LoadTests
     public void LoadRegistersContentThroughLethalLevelLoader()
     {
         World.Start();
+        Assert.DoesNotContain("Error loading", World.Log);
         Assert.Contains(Plugin.extMod, PatchedContent.ExtendedMods);
         var items = Plugin.extMod.ExtendedItems;
         Assert.Equal(78, Plugin.itemList.Count);

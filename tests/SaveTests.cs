@@ -52,6 +52,11 @@ public class SaveTests
     {
         World.Begin(null, dawnLib: false, folder: args[0]);
         GameNetworkManager.Instance.currentSaveFileName = "RestartSave";
+        // A barrel torn down where the host's network had already stopped stays in the grower list.
+        Barrel gone = Host.Buy(11).GetComponent<Barrel>();
+        NetworkManager.Singleton.IsHost = false;
+        Object.Destroy(gone.gameObject);
+        NetworkManager.Singleton.IsHost = true;
         var (plot, barrel, box) = Furnish();
         StartOfRound.Instance.LoadAttachedVehicle();
         Console.WriteLine(Describe(plot, barrel, box));
