@@ -9,7 +9,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        const float frame = 0.05f;
+        // A frame length that a float holds exactly, so simulated time adds up without rounding and
+        // a wait never ends early.
+        const float frame = 1f / 16;
 
         public static float time { get; private set; }
 
