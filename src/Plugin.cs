@@ -1,554 +1,405 @@
 using BepInEx;
-using BepInEx.Configuration;
-using System.Collections.Generic;
-using System.Linq;
-using Unity.Netcode;
-using UnityEngine;
-using RalleZoCraft;
-using System;
-using HarmonyLib;
 using BepInEx.Bootstrap;
-using LethalLevelLoader;
-using System.Collections;
-using System.Runtime.CompilerServices;
-using System.Globalization;
 using BepInEx.Logging;
+using Dawn;
+using HarmonyLib;
+using LethalLevelLoader;
+using RalleZoCraft;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
 
 namespace NorteNor
 {
-    public class HarmonyPatches
+    [BepInPlugin(GUID, NAME, VERSION)]
+    [BepInDependency("com.github.teamxiaolan.dawnlib", BepInDependency.DependencyFlags.SoftDependency)]
+    [BepInDependency("RalleZo.Craft")]
+    public class Plugin : BaseUnityPlugin
     {
-        internal static List<Grower> growers = new();
-        internal static List<Forage> forage = new();
-        private static int treeSeedDrop = LorrolorCookedConfig.seedTomato0Drop.Value;
-        private static bool loaded = false;
+        private const string GUID = "ObleDor.FarmAndCook";
+        private const string NAME = "ObleDor - Farming and Cooking Mod";
+        private const string VERSION = "1.6.0";
+        public const string NAMESPACE = "NorteNor";
 
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(Terminal), nameof(Terminal.Awake))]
-        private static void PostText(Terminal __instance)
+        private readonly Harmony harmony = new Harmony(GUID);
+        internal static ManualLogSource mls;
+        public static AssetBundle bundle;
+
+        public UnlockableItem[] unlockList;
+        public static List<Item> itemList;
+        public static HashSet<Item> bodyHash = new HashSet<Item>();
+        public static List<GameObject> cropList = new List<GameObject>();
+        public static List<Item> fishExt;
+        public static List<Item> fishInt;
+
+        public static Plugin instance;
+        internal static ExtendedMod extMod;
+        private bool alt;
+
+        public static List<Recipe> grinder = new List<Recipe>();
+        public static List<Recipe> blender = new List<Recipe>();
+        public static List<Recipe> seeder = new List<Recipe>();
+        public static List<Recipe> crockpot = new List<Recipe>();
+        public static List<Recipe> oven = new List<Recipe>();
+        public static List<Recipe> grill = new List<Recipe>();
+        public static List<Recipe> icecreamer = new List<Recipe>();
+
+        void Awake()
         {
+            instance = this;
+            LorrolorCookedConfig.SetupConfig(Config);
+            mls = BepInEx.Logging.Logger.CreateLogSource(NAME);
+            mls = Logger;
+            // The asset bundle file is expected next to the plugin DLL, under the name
+            // "lorrolorcooked".
+            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string request = Path.Combine(location, "lorrolorcooked");
+            bundle = AssetBundle.LoadFromFile(request);
+
+            // Every asset path below must match the bundle exactly, or LoadAsset returns null and
+            // the next dereference throws, stopping Awake.
+            unlockList = bundle.LoadAsset<UnlockablesList>("Assets/LorrolorCooked/Asset/Furniture.asset").unlockables.ToArray();
+            itemList = bundle.LoadAsset<AllItemsList>("Assets/LorrolorCooked/Asset/Item.asset").itemsList;
+            cropList.AddRange(
+            [
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropCarrot.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropPotato.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropWheat.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropGrape.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropSprout.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropTomato0.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropTomato1.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropTomato2.prefab"),
+                bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Crop/CropScallion.prefab")
+            ]);
+            extMod = bundle.LoadAsset<ExtendedMod>("Assets/LorrolorCooked/LorrolorCooked.asset");
+            Item[] seedArray = bundle.LoadAsset<AllItemsList>("Assets/LorrolorCooked/Asset/Seed.asset").itemsList.ToArray();
+
+            // These lists mix this mod's items with RalleZoCraft's list; the dependency above has
+            // that plugin fill its itemList before this Awake runs. The capacities match the entry
+            // counts, 7 and 5.
+            fishExt = new List<Item>(7)
+            {
+                RalleZoCraft.Plugin.itemList[4], RalleZoCraft.Plugin.itemList[8], itemList[35], itemList[36], Plugin.itemList[55], Plugin.itemList[56], Plugin.itemList[73]
+            };
+            fishInt = new List<Item>(5)
+            {
+                RalleZoCraft.Plugin.itemList[0], RalleZoCraft.Plugin.itemList[5], Plugin.itemList[64], Plugin.itemList[65], Plugin.itemList[73]
+            };
+            // alt must be settled before the first Item or Unlockable call, because each call
+            // picks its loader from it at call time.
+            if (Chainloader.PluginInfos.ContainsKey("com.github.teamxiaolan.dawnlib"))
+            {
+                alt = true;
+            }
+
+            // The config values are narrowed to short, so anything above 32767 wraps to a negative
+            // number.
+            short rareGrow = (short)LorrolorCookedConfig.rareGrow.Value;
+            // seedArray order is fixed by Seed.asset: 0 carrot, 1 potato, 2 wheat, 3 and 4 the two
+            // grape settings. Reordering the asset changes which setting each seed gets.
+            Seed(seedArray[0].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.carrotGrow.Value, rareGrow, (short)LorrolorCookedConfig.carrotMax.Value);
+            Seed(seedArray[1].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.potatoGrow.Value, rareGrow, (short)LorrolorCookedConfig.potatoMax.Value);
+            Seed(seedArray[2].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.wheatGrow.Value, rareGrow, (short)LorrolorCookedConfig.wheatMax.Value);
+            Seed(seedArray[3].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.grape0Grow.Value, rareGrow, (short)LorrolorCookedConfig.grape0Max.Value);
+            Seed(seedArray[4].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.grape1Grow.Value, rareGrow, (short)LorrolorCookedConfig.grape1Max.Value);
+            Seed(itemList[41].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.tomatoGrow.Value, rareGrow, (short)LorrolorCookedConfig.tomatoMax.Value);
+            // This overload leaves rareChance as the prefab already has it. Its max uses
+            // tomatoMax, the same value as the other tomato seed.
+            Seed(itemList[57].spawnPrefab.GetComponent<Seed>(), (short)LorrolorCookedConfig.tomatoGrow.Value, (short)LorrolorCookedConfig.tomatoMax.Value);
+
+            // SavePatches is applied only when the save setting is on, so its hooks are absent
+            // otherwise.
+            harmony.PatchAll(typeof(HarmonyPatches));
+            if (LorrolorCookedConfig.save.Value)
+            {
+                harmony.PatchAll(typeof(SavePatches));
+            }
+            // These changes go to the prefabs' shared components, so every spawned copy of these
+            // three items uses the plush mesh, materials and sound.
+            if (LorrolorCookedConfig.noBug.Value)
+            {
+                Mesh plushMesh = bundle.LoadAsset<Mesh>("Assets/LorrolorCooked/Mesh/fumo0.mesh");
+                // The material order fills the mesh's submesh slots. Index 0 and the last two are
+                // shared by all three plushes, and only slots 1 and 2 differ.
+                Material[] furMat =
+                [
+                    bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/fumo0.mat"),
+                    bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Beige0.mat"),
+                    bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Fridge0.mat"),
+                ];
+                AudioClip squeeze = bundle.LoadAsset<AudioClip>("Assets/LorrolorCooked/Audio/PlushieSqueeze.ogg");
+                NoBug(itemList[28], plushMesh, [furMat[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Bee1.mat"), bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Wax0.mat"), furMat[1], furMat[2]], squeeze);
+                NoBug(itemList[48], plushMesh, [furMat[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Bee2.mat"), bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Veggie0.mat"), furMat[1], furMat[2]], squeeze);
+                NoBug(itemList[50], plushMesh, [furMat[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Bee3.mat"), bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Tomato0.mat"), furMat[1], furMat[2]], squeeze);
+            }
+            // If the first pass throws, the error is logged, alt is cleared and the items not yet
+            // registered go through LethalLevelLoader. Every later Item and Unlockable call then
+            // uses that loader too, as does the final RegisterExtendedMod.
+            int defined = 0;
             try
             {
-                // Index 7 of the keyword list is assumed to lead to the store node; any failure
-                // here, including a bad index, is caught and logged below.
-                TerminalNode _ = __instance.terminalNodes.allKeywords[7].specialKeywordResult; //Vanilla Store
-                // The list is only inserted when the node has the upgrades header and lacks the
-                // "PotA" text.
-                if (_.displayText.Contains("SHIP UPGRADES:") && !_.displayText.Contains("PotA")) //Omni Store
+                foreach (Item item in itemList)
                 {
-                    string mid = string.Empty;
-                    foreach (ExtendedUnlockableItem a in Plugin.extMod.ExtendedUnlockableItems)
-                    {
-                        mid += $"\n* {a.UnlockableItem.unlockableName}    //    Price: ${a.ItemCost}";
-                    }
-                    // Inserts right after the first colon in the text, so the entries appear
-                    // directly under the first header ending in a colon.
-                    _.displayText = _.displayText.Insert(_.displayText.IndexOf(":") + 1, mid);
+                    Item(item);
+                    defined++;
                 }
             }
-            catch
+            catch (System.Exception e)
             {
-                Plugin.mls.LogError("Could not find vanilla store terminal node!");
-            }
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(TimeOfDay), nameof(TimeOfDay.OnHourChanged))]
-        private static void HourPatch() //Run gardening logic
-        {
-            // Growth runs on the host only; clients see results through the networked objects.
-            if (!GameNetworkManager.Instance.isHostingGame) return;
-            // Entries can be destroyed objects left in the list, so nulls are skipped rather than
-            // removed.
-            foreach (Grower a in growers) { if (a != null) { a.Produce(); } }
-            foreach (Forage a in forage) { if (a != null) { a.Produce(); } }
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(TimeOfDay), nameof(TimeOfDay.OnDayChanged))]
-        private static void NewDayPatch() //Grow plants
-        {
-            if (!GameNetworkManager.Instance.isHostingGame) return;
-            foreach (Grower a in growers) { if (a != null) { a.Age(); } }
-            // Forage is rebuilt each day, so the list is emptied instead of aged.
-            forage.Clear();
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(StartOfRound), nameof(StartOfRound.Start))]
-        [HarmonyPriority(Priority.High)]
-        private static void PostStart(StartOfRound __instance)
-        {
-            // Start can run again on later loads; the flag keeps components from being added to
-            // shared prefabs a second time.
-            if (loaded) return;
-
-            loaded = true;
-
-            string[] grindMeat = LorrolorCookedConfig.meatGrind.Value.Split(',');
-            string[] goopMeat = LorrolorCookedConfig.meatGoop.Value.Split(',');
-
-            string[] meat = LorrolorCookedConfig.meatList.Value.Split(',');
-            string[] vegetable = LorrolorCookedConfig.veggieList.Value.Split(',');
-            string[] grain = LorrolorCookedConfig.grainList.Value.Split(',');
-            string[] cheese = LorrolorCookedConfig.cheeseList.Value.Split(',');
-            // "Gazpacho" is always tagged with this group, whatever the setting holds.
-            string[] boom = LorrolorCookedConfig.boomList.Value.Split(',').AddItem("Gazpacho").ToArray();
-            string[] fruit = LorrolorCookedConfig.fruitList.Value.Split(',');
-            string[] flour = LorrolorCookedConfig.breadList.Value.Split(',');
-            string[] honey = LorrolorCookedConfig.honeyList.Value.Split(',');
-            string[] alcohol = LorrolorCookedConfig.alcoholList.Value.Split(',');
-            string[] milk = LorrolorCookedConfig.milkList.Value.Split(',');
-            string[] egg = LorrolorCookedConfig.eggList.Value.Split(',');
-            string[] fish = LorrolorCookedConfig.fishList.Value.Split(',');
-            string[] oil = LorrolorCookedConfig.oilList.Value.Split(',');
-            string[] appleList = LorrolorCookedConfig.appleList.Value.Split(',');
-            string[] grape0 = LorrolorCookedConfig.grape0List.Value.Split(',');
-            string[] grape1 = LorrolorCookedConfig.grape1List.Value.Split(',');
-            string[] potato = LorrolorCookedConfig.potatoList.Value.Split(',');
-            string[] fertilizer = LorrolorCookedConfig.fertilizerList.Value.Split(',');
-            // One item can match several lists and then gets several ingredient IDs on the same
-            // component.
-            foreach (var item in __instance.allItemsList.itemsList)
-            {
-                if (item == null) continue;
-                // Body items get ID 0, the same ID as the grind list.
-                if (Plugin.bodyHash.Contains(item)) AddIngredient(item, 0);
-
-                if (grindMeat.Contains(item.itemName)) AddIngredient(item, 0);
-                if (goopMeat.Contains(item.itemName)) AddIngredient(item, 1);
-
-                if (meat.Contains(item.itemName)) AddIngredient(item, 2);
-                if (vegetable.Contains(item.itemName)) AddIngredient(item, 3);
-                if (grain.Contains(item.itemName)) AddIngredient(item, 4);
-                if (cheese.Contains(item.itemName)) AddIngredient(item, 5);
-                if (boom.Contains(item.itemName)) AddIngredient(item, 6);
-                if (fruit.Contains(item.itemName)) AddIngredient(item, 7);
-                if (flour.Contains(item.itemName)) AddIngredient(item, 16);
-                if (honey.Contains(item.itemName)) AddIngredient(item, 18);
-                if (alcohol.Contains(item.itemName)) AddIngredient(item, 11);
-                if (milk.Contains(item.itemName)) AddIngredient(item, 70);
-                if (egg.Contains(item.itemName)) AddIngredient(item, 71);
-                if (fish.Contains(item.itemName)) AddIngredient(item, 23);
-                if (oil.Contains(item.itemName)) AddIngredient(item, 42);
-                if (appleList.Contains(item.itemName)) AddIngredient(item, 10);
-                if (grape0.Contains(item.itemName)) AddIngredient(item, 8);
-                if (grape1.Contains(item.itemName)) AddIngredient(item, 9);
-                if (potato.Contains(item.itemName)) AddIngredient(item, 12);
-
-                foreach (string configLine in fertilizer)
+                mls.LogError($"Issue while registering items, registering the rest through LethalLevelLoader: {e}");
+                // Clearing alt here also sends the seeds, fertilizer and all furniture below to
+                // extMod, so the check at the end registers extMod.
+                alt = false;
+                foreach (Item item in itemList.GetRange(defined, itemList.Count - defined))
                 {
-                    // Each entry is "Name-N-P-K", split on '-', so an item name that itself
-                    // contains '-' never matches. A missing or non-numeric part throws and only
-                    // that entry is skipped.
-                    string[] line = configLine.Split('-');
-                    if (item.itemName == line[0])
-                    {
-                        try
-                        {
-                            // A component is added each time a matching entry is found, so a name
-                            // listed twice gets two Seed components.
-                            Seed seed = item.spawnPrefab.AddComponent<Seed>();
-                            // Type -1 separates fertilizer from seeds that use a real type.
-                            seed.type = -1;
-                            seed.useNitrogen = short.Parse(line[1], CultureInfo.InvariantCulture);
-                            seed.usePhosphorous = short.Parse(line[2], CultureInfo.InvariantCulture);
-                            seed.usePotassium = short.Parse(line[3], CultureInfo.InvariantCulture);
-                        }
-                        catch
-                        {
-                            Plugin.mls.LogError($"Invalid fertilizer config input! Skipping.");
-                        }
-                    }
+                    Item(item);
                 }
             }
-
-            // Outdoor hazards go through the SpawnableOutsideObject overload; the Anglowbush below
-            // is indoor and uses the IndoorMapHazardType overload.
-            if (LorrolorCookedConfig.enableBurstbush.Value) //Burstbush
+            foreach (Item seed in seedArray)
             {
-                HazardWeight(Plugin.bundle.LoadAsset<SpawnableOutsideObject>("Assets/LorrolorCooked/Asset/Hazard/Bush0.asset"), LorrolorCookedConfig.burstBushSpawn0.Value, LorrolorCookedConfig.burstBushSpawn1.Value, LorrolorCookedConfig.burstBushSpawn2.Value);
+                Item(seed, LorrolorCookedConfig.seed0Cost.Value);
             }
-
-            if (LorrolorCookedConfig.enableMandrake.Value) //Mandrake
+            Item item2 = bundle.LoadAsset<Item>("Assets/LorrolorCooked/Asset/Item/Fertilizer0.asset");
+            if (LorrolorCookedConfig.immersion.Value)
             {
-                HazardWeight(Plugin.bundle.LoadAsset<SpawnableOutsideObject>("Assets/LorrolorCooked/Asset/Hazard/Bush2.asset"), LorrolorCookedConfig.mandrakeSpawn0.Value, LorrolorCookedConfig.mandrakeSpawn1.Value, LorrolorCookedConfig.mandrakeSpawn2.Value);
+                // The first existing material is kept and a soil material is added as a second
+                // slot. The prefab's mesh needs a second submesh for it to show.
+                MeshRenderer meshRenderer = item2.spawnPrefab.GetComponent<MeshRenderer>();
+                meshRenderer.SetSharedMaterials(new List<Material>(2) { meshRenderer.sharedMaterials[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Soil0.mat") });
             }
+            Item(item2, LorrolorCookedConfig.fertilizer0Cost.Value);
+            // Each unlockList index is tied to one cost setting. The plot and barrel prices are
+            // reused for several furniture entries.
+            Unlockable(unlockList[0], LorrolorCookedConfig.grinder0Cost.Value);
+            Unlockable(unlockList[15], LorrolorCookedConfig.blender0Cost.Value);
+            Unlockable(unlockList[1], LorrolorCookedConfig.crockpot0Cost.Value);
+            Unlockable(unlockList[3], LorrolorCookedConfig.oven0Cost.Value);
+            Unlockable(unlockList[6], LorrolorCookedConfig.grill0Cost.Value);
+            Unlockable(unlockList[8], LorrolorCookedConfig.oven1Cost.Value);
+            Unlockable(unlockList[7], LorrolorCookedConfig.fridge0Cost.Value);
+            Unlockable(unlockList[2], LorrolorCookedConfig.plot0Cost.Value);
+            Unlockable(unlockList[4], LorrolorCookedConfig.plot0Cost.Value);
+            Unlockable(unlockList[5], LorrolorCookedConfig.plot0Cost.Value);
+            Unlockable(unlockList[9], LorrolorCookedConfig.plot1Cost.Value);
+            Unlockable(unlockList[10], LorrolorCookedConfig.plot1Cost.Value);
+            Unlockable(unlockList[14], LorrolorCookedConfig.plot2Cost.Value);
+            Unlockable(unlockList[11], LorrolorCookedConfig.barrel0Cost.Value);
+            Unlockable(unlockList[12], LorrolorCookedConfig.barrel0Cost.Value);
+            Unlockable(unlockList[13], LorrolorCookedConfig.rack0Cost.Value);
+            Unlockable(unlockList[16], LorrolorCookedConfig.apiary0Cost.Value);
+            Unlockable(unlockList[17], LorrolorCookedConfig.plot0Cost.Value);
+            Unlockable(unlockList[18], LorrolorCookedConfig.icecreamer0Cost.Value);
+            Unlockable(unlockList[19], LorrolorCookedConfig.seedMaker0Cost.Value);
+            Unlockable(unlockList[20], LorrolorCookedConfig.pantry0Cost.Value);
+            // The apiary prefab must have a child named "Queen" with an AudioSource, or this line
+            // throws.
+            unlockList[16].prefabObject.transform.Find("Queen").GetComponent<AudioSource>().volume = LorrolorCookedConfig.beeVolume.Value;
+            // Recipes are stored in the static lists above, one list per machine. The workbench
+            // and crusher lists belong to RalleZoCraft.
+            RalleZoCraft.Plugin.RegisterRecipe(grinder, itemList[0], [new short[1]], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grinder, itemList[7], [new short[] { 4 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grinder, itemList[49], [new short[] { 43 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grinder, [itemList[29], itemList[30]], [new short[] { 21 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(blender, itemList[15], [new short[] { 8 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(blender, itemList[17], [new short[] { 9 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(blender, itemList[23], [new short[] { 10 }], [], 1, 1, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(blender, itemList[24], [new short[] { 7 }], [], 1, 1, 1, 5, 10, 0.25f);
+            // The seeder recipes share the same trailing arguments of 0, 0 and 0f, unlike the
+            // cooking machines.
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, itemList[57], [new short[] { 45 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, seedArray[0], [new short[] { 46 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, seedArray[1], [new short[] { 12 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, seedArray[2], [new short[] { 47 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, seedArray[3], [new short[] { 8 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, seedArray[4], [new short[] { 9 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, itemList[76], [new short[] { 75 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(seeder, itemList[77], [new short[] { 74 }], [], 3, 3, 1, 0, 0, 0f);
+            RalleZoCraft.Plugin.RegisterRecipe(crockpot, itemList[12], [new short[] { 1, 1 }], [], 1, 10, 1, 1, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(crockpot, itemList[58], [new short[] { 23, 1 }, new short[] { 16, 1 }, new short[] { 42, 1 }], [], 3, 4, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(crockpot, itemList[3], [new short[] { 2, 2 }], [], 4, 4, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(crockpot, itemList[2], [new short[] { 3, 3 }], [], 3, 4, 1, 6, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(crockpot, itemList[72], [new short[] { 7, 2 }, new short[] { 76, 1 }], [], 3, 4, 1, 6, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[12], [new short[] { 1, 1 }], [], 1, 10, 1, 1, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[27], [new short[] { 17, 2 }, new short[] { 16, 1 }], [], 4, 4, 1, 1, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[9], [new short[] { 3, 1 }, new short[] { 2, 1 }, new short[] { 16, 1 }], [], 3, 4, 1, 2, 10, 0.25f);
+            // itemList[4] has two oven recipes with different inputs, so either combination
+            // produces it.
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[4], [new short[] { 2, 3 }], [], 3, 4, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[4], [new short[] { 2, 1 }, new short[] { 3, 2 }], [], 3, 4, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[8], [new short[] { 16, 3 }], [], 4, 4, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[75], [new short[] { 16, 3 }], [], 3, 3, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[43], [new short[] { 16, 1 }, new short[] { 7, 2 }], [], 3, 3, 2, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(oven, itemList[44], [new short[] { 16, 1 }, new short[] { 18, 1 }, new short[] { 28, 1 }], [], 3, 4, 2, 2, 10, 0.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[12], [new short[] { 1, 1 }], [], 1, 10, 1, 1, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[11], [new short[] { 3, 1 }, new short[] { 2, 1 }, new short[] { 16, 1 }], [], 4, 4, 1, 1, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[10], [new short[] { 3, 1 }, new short[] { 2, 1 }, new short[] { 16, 1 }], [], 3, 3, 2, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[13], [new short[] { 16, 1 }, new short[] { 5, 1 }], [], 3, 4, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[45], [new short[] { 16, 1 }, new short[] { 29, 2 }], [], 3, 4, 3, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(grill, itemList[46], [new short[] { 2, 2 }, new short[] { 25, 1 }], [], 3, 4, 2, 2, 10, 0.25f);
 
-            if (LorrolorCookedConfig.enableAnglowbush.Value) //Anglowbush
+            RalleZoCraft.Plugin.RegisterRecipe(icecreamer, itemList[52], [new short[] { 13, 1 }], [], 1, 2, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(icecreamer, itemList[53], [new short[] { 14, 1 }], [], 1, 2, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(icecreamer, itemList[54], [new short[] { 44, 1 }], [], 1, 2, 1, 2, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[33], [new short[] { 21, 1 }, new short[] { 20, 4 }, new short[] { 22, 2 }], new short[1], 7, 7, 1, 5, 10, 0.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[63], [new short[] { 64, 1 }, new short[] { 65, 1 }, new short[] { 66, 1 }], new short[1], 3, 3, 1, 5, 10, 0.75f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[34], [new short[] { 25, 1 }, new short[] { 24, 3 }], [], 4, 4, 1, 5, 10, 0.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[59], [new short[] { 51, 1 }, new short[] { 32, 3 }], [0, 2, 3], 4, 4, 1, 5, 10, 0.75f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[60], [new short[] { 52, 1 }, new short[] { 34, 5 }, new short[] { 57, 1 }], [0, 2, 3], 7, 7, 1, 5, 10, 1f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[61], [new short[] { 51, 1 }, new short[] { 36, 3 }, new short[] { 22, 2 }], [0, 2, 3], 6, 6, 1, 5, 15, 0.75f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[62], [new short[] { 54, 1 }, new short[] { 67, 4 }], [0, 2, 3], 5, 5, 1, 5, 15, 1.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[47], [new short[] { 22, 1 }, new short[] { 24, 1 }], [], 2, 2, 1, 5, 10, 0.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[37], [new short[] { 16, 1 }, new short[] { 17, 1 }], [], 2, 2, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[38], [new short[] { 16, 1 }, new short[] { 18, 1 }], [], 2, 2, 1, 5, 10, 0.25f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[42], [new short[] { 20, 4 }, new short[] { 22, 3 }], new short[1], 7, 7, 1, 5, 10, 0.5f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.workbench, itemList[51], [new short[] { 48, 1 }, new short[] { 49, 2 }, new short[] { 50, 1 }, new short[] { 27, 4 }], [0, 3], 8, 8, 1, 5, 10, 0.75f);
+            RalleZoCraft.Plugin.RegisterRecipe(RalleZoCraft.Plugin.crusher, [itemList[29], itemList[30]], [new short[] { 21 }], [], 1, 1, 1, 5, 10, 0.25f);
+            // Each forage bush is registered as a network prefab only when its setting is on. It
+            // must be registered on every client, so these settings need to match between players.
+            if (LorrolorCookedConfig.enableBurstbush.Value)
             {
-                HazardWeight(Plugin.bundle.LoadAsset<IndoorMapHazardType>("Assets/LorrolorCooked/Asset/Hazard/Bush1.asset"), LorrolorCookedConfig.anglowSpawn0.Value, LorrolorCookedConfig.anglowSpawn1.Value, LorrolorCookedConfig.anglowSpawn2.Value);
+                LethalLevelLoaderNetworkManager.RegisterNetworkPrefab(bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Forage/Bush0.prefab"));
             }
-
-            // Recipes resolve item names against the full item list, so this has to run after
-            // every item is registered, which is why it sits in Start.
-            AddRecipe(Plugin.grinder, LorrolorCookedConfig.grinderCraftList.Value);
-            AddRecipe(Plugin.blender, LorrolorCookedConfig.blenderCraftList.Value);
-            AddRecipe(Plugin.crockpot, LorrolorCookedConfig.crockpotCraftList.Value);
-            AddRecipe(Plugin.oven, LorrolorCookedConfig.ovenCraftList.Value);
-            AddRecipe(Plugin.grill, LorrolorCookedConfig.grillCraftList.Value);
-            AddRecipe(Plugin.icecreamer, LorrolorCookedConfig.icecreamerCraftList.Value);
-            AddRecipe(Plugin.seeder, LorrolorCookedConfig.seederCraftList.Value);
-
-            // Masks are looked up by layer name at runtime; a missing layer name gives 0.
-            Rack.propsMask = LayerMask.GetMask("Props");
-            Forage.layerMask = LayerMask.GetMask("Player", "Enemies");
-
-            Forage.maxValue0 = (short)LorrolorCookedConfig.burstBerry0Max.Value;
-            BurstBerry.maxValue1 = (short)LorrolorCookedConfig.burstBerry1Max.Value;
-            BurstBerry.grow0 = (short)LorrolorCookedConfig.burstBerryGrow0.Value;
-            BurstBerry.grow1 = (short)LorrolorCookedConfig.burstBerryGrow1.Value;
-
-            Forage.maxValue1 = (short)LorrolorCookedConfig.anglowBerry0Max.Value;
-            AnglowBerry.grow0 = (short)LorrolorCookedConfig.anglowBerryGrow0.Value;
-            AnglowBerry.grow1 = (short)LorrolorCookedConfig.anglowBerryGrow1.Value;
-
-            GenericForage.maxValue1 = (short)LorrolorCookedConfig.mandrake1Max.Value;
-            GenericForage.grow0 = (short)LorrolorCookedConfig.mandrakeGrow0.Value;
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(StartOfRound), "Awake")]
-        private static void PostAwake(StartOfRound __instance)
-        {
-            // Awake comes before Start, and Start sets the flag, so this block runs only for the
-            // first load.
-            if (!loaded) //Only run once.
+            if (LorrolorCookedConfig.enableAnglowbush.Value)
             {
-                // Index 30 is checked first; when it is not the fridge, the whole list is scanned.
-                // With no fridge at all, index 30 is used anyway.
-                UnlockableItem unlock = __instance.unlockablesList.unlockables[30];
-                if (unlock.unlockableName != "Fridge")
-                {
-                    foreach (var item in __instance.unlockablesList.unlockables)
-                    {
-                        if (item.unlockableName == "Fridge")
-                        {
-                            unlock = item;
-                        }
-                    }
-                }
-                Transform loading = UnityEngine.Object.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/FridgeStack.prefab")).transform;
-                loading.SetParent(unlock.prefabObject.transform);
-                loading.localPosition = Vector3.zero;
-                loading.localRotation = Quaternion.identity;
-                // The bottom stack is reparented onto the door so it moves with the door when it
-                // opens.
-                Transform trans = loading.Find("FridgeStack0");
-                trans.SetParent(unlock.prefabObject.transform.Find("FridgeBody/FridgeDoorBottom"));
-                trans.localPosition = Vector3.zero;
-                trans.localRotation = Quaternion.identity;
-
-                // Each scan tags every item with the given name, not only the first.
-                foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Cookie pan") AddIngredient(item, 28); }
-                foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Hive") AddIngredient(item, 21); }
-                foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Egg") AddIngredient(item, 71); }
-
-                // These items are added to the fish list rather than tagged as ingredients.
-                foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Ear") Plugin.fishInt.Add(item); }
-                foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Hand") Plugin.fishInt.Add(item); }
-
-                foreach (Item item in __instance.allItemsList.itemsList)
-                {
-                    if (item.itemName == "Red soda")
-                    {
-                        AddIngredient(item, 72);
-                        try
-                        {
-                            UnlockablesList list = Plugin.bundle.LoadAsset<UnlockablesList>("Assets/LorrolorCooked/Asset/Furniture.asset");
-                            // Furniture index 7 is expected to hold the soda stack at this path;
-                            // any missing part lands in the catch below.
-                            list.unlockables[7].prefabObject.transform.Find("ObjectPlacements/Anim0/Door0/Soda0").GetComponent<RalleZoCraft.Stack>().item = item;
-                            // The soda material copies the texture of the game's red soda so both
-                            // look the same.
-                            Plugin.bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Soda0.mat").mainTexture = item.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials[0].mainTexture;
-                        }
-                        catch
-                        {
-                            Plugin.mls.LogError("Issue fetching vanilla red soda info!");
-                        }
-                    }
-                }
+                GameObject anglowbush = bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Forage/Bush1.prefab");
+                LethalLevelLoaderNetworkManager.RegisterNetworkPrefab(anglowbush);
             }
-            // This runs on every Awake, unlike the block above, so plot lists from the previous
-            // session do not pile up.
-            if (GameNetworkManager.Instance.isHostingGame) growers.Clear(); //Reset so it doesn't stack.
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(RagdollGrabbableObject), "Start")]
-        private static void PostRagdoll(RagdollGrabbableObject __instance)
-        {
-            // Ragdolls are spawned at runtime and not from item prefabs, so the tag is added on
-            // each instance.
-            __instance.gameObject.AddComponent<Ingredient>().ingredient.Add(0);
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(CaveDwellerPhysicsProp), "Start")]
-        private static void PostBaby(CaveDwellerPhysicsProp __instance)
-        {
-            __instance.gameObject.AddComponent<Ingredient>().ingredient.Add(0);
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(HUDManager), nameof(HUDManager.Start))]
-        private static void PostHUD(HUDManager __instance)
-        {
-            UnityEngine.Object.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/UI/AimGame.prefab"), __instance.HUDContainer.transform);
-        }
-
-        [HarmonyPostfix]
-        [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.BreakTreeServerRpc))]
-        private static void PostTreeDie(ref Vector3 pos)
-        {
-            // Range(0, 100) gives 0 to 99, and the drop happens when the roll is at or below the
-            // setting. A value of 25 drops on 26 of 100 rolls, and 99 or more always drops.
-            if (!GameNetworkManager.Instance.isHostingGame || UnityEngine.Random.Range(0, 100) > treeSeedDrop)
-                return;
-
-            // Item index 41 is the seed that drops; it is parented to the scrap container like
-            // other spawned scrap.
-            GameObject seed = UnityEngine.Object.Instantiate(Plugin.itemList[41].spawnPrefab, pos, Quaternion.identity, RoundManager.Instance.spawnedScrapContainer);
-            // Spawning makes the object exist for clients; only the host gets here.
-            seed.GetComponent<NetworkObject>().Spawn();
+            if (LorrolorCookedConfig.enableMandrake.Value)
+            {
+                LethalLevelLoaderNetworkManager.RegisterNetworkPrefab(bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Forage/Bush2.prefab"));
+            }
+            // This runs last so extMod already holds every item and unlockable added above. With
+            // DawnLib each entry was defined on its own and extMod is never registered.
+            if (!alt)
+            {
+                PatchedContent.RegisterExtendedMod(extMod);
+            }
         }
 
         /// <summary>
-        /// Entries are split by ", " and fields by " : ". Field 0 is the input item names split by
-        /// '|', field 1 and field 4 are numbers passed to the registry, field 2 is the times split
-        /// by '|', and field 3 is "id;amount" pairs split by '|'. One bad entry stops every entry
-        /// after it in this list.
+        /// This sets the plush mesh, materials and squeeze sound on the item prefab. The same clip
+        /// serves as grab, drop and AudioSource sound.
         /// </summary>
-        private static void AddRecipe(List<Recipe> crafter, string recipe)
+        private void NoBug(Item item, Mesh mesh, Material[] mats, AudioClip clip)
         {
-            try
-            {
-                // An empty setting means no custom recipes.
-                if (recipe == string.Empty) return;
-                string[] myRecipes = recipe.Split(", ");
-                foreach (string recipeLine in myRecipes)
-                {
-                    string[] splitLine = recipeLine.Split(" : ");
-                    List<Item> order = new();
-                    foreach (string input in splitLine[0].Split('|'))
-                    {
-                        foreach (Item item in StartOfRound.Instance.allItemsList.itemsList)
-                        {
-                            if (item.itemName == input)
-                            {
-                                // Names that match no item are left out without an error, so the
-                                // recipe registers with fewer inputs.
-                                order.Add(item); break;
-                            }
-                        }
-                    }
-                    List<short[]> ingreds = new();
-                    List<short> times = new();
-
-                    short totalQuant = 0;
-
-                    foreach (string seconds in splitLine[2].Split('|')) { times.Add(short.Parse(seconds, CultureInfo.InvariantCulture)); }
-
-                    foreach (string ingred in splitLine[3].Split('|'))
-                    {
-                        string[] number = ingred.Split(';');
-                        ingreds.Add(new short[] { short.Parse(number[0], CultureInfo.InvariantCulture), short.Parse(number[1], CultureInfo.InvariantCulture) });
-                        // The total is the sum of the amounts: "3;2|5;1" gives 3.
-                        totalQuant += short.Parse(number[1], CultureInfo.InvariantCulture);
-                    }
-                    RalleZoCraft.Plugin.RegisterRecipe(crafter, order.ToArray(), ingreds.ToArray(), times.ToArray(), totalQuant, totalQuant, short.Parse(splitLine[1], CultureInfo.InvariantCulture), short.Parse(splitLine[4], CultureInfo.InvariantCulture));
-                }
-            }
-            catch
-            {
-                Plugin.mls.LogError("Invalid config for Custom Recipes for Willow Farming and Cooking.");
-            }
+            item.spawnPrefab.GetComponent<MeshFilter>().sharedMesh = mesh;
+            item.spawnPrefab.GetComponent<MeshRenderer>().sharedMaterials = mats;
+            item.spawnPrefab.GetComponent<AudioSource>().clip = clip;
+            item.grabSFX = clip;
+            item.dropSFX = clip;
+            // The plush is held with the two-handed animation.
+            item.twoHandedAnimation = true;
         }
 
-        private static void AddIngredient(Item item, short ID, bool consume = true)
+        /// <summary>
+        /// Growth, rare chance and max value are written straight onto the seed prefab's component,
+        /// so they apply to every spawned seed.
+        /// </summary>
+        private void Seed(Seed seed, short grow, short rare, short max)
         {
-            // When the prefab already has a component, only the ID is added; the consumable flag
-            // keeps whatever it had.
-            if (item.spawnPrefab.TryGetComponent(out Ingredient ingr))
+            seed.growChance = grow;
+            seed.rareChance = rare;
+            seed.maxValue = max;
+        }
+
+        private void Seed(Seed seed, short grow, short max)
+        {
+            seed.growChance = grow;
+            seed.maxValue = max;
+        }
+
+        /// <summary>
+        /// This routes to DawnLib or LethalLevelLoader depending on alt at the moment of the call.
+        /// </summary>
+        private void Unlockable(UnlockableItem unlock, int cost)
+        {
+            if (!alt)
             {
-                // The ID is added even if it is already present, so it can appear twice.
-                ingr.ingredient.Add(ID);
+                ExtendedUnlockableItem extendedUnlockableItem = ScriptableObject.CreateInstance<ExtendedUnlockableItem>();
+                extendedUnlockableItem.UnlockableItem = unlock;
+                extendedUnlockableItem.ItemCost = cost;
+                extMod.ExtendedUnlockableItems.Add(extendedUnlockableItem);
             }
             else
             {
-                ingr = item.spawnPrefab.AddComponent<Ingredient>();
-                ingr.ingredient.Add(ID);
-                ingr.consumable = consume;
+                UnlockableAlt(unlock, cost);
             }
         }
+
         /// <summary>
-        /// weight0 applies to every level when not 0. weight1 holds "tag:weight" entries and
-        /// weight2 holds "moon:weight" entries, both split by ','. An entry with three ':' parts
-        /// drops its first part.
+        /// The DawnLib key is built from NAMESPACE and unlockableName, so two unlockables with the
+        /// same name would produce the same key. The prefab is registered for networking before it
+        /// is defined.
         /// </summary>
-        private static void HazardWeight(SpawnableOutsideObject bush, int weight0, string weight1, string weight2) //Add hazards to each level
+        private void UnlockableAlt(UnlockableItem unlock, int cost)
         {
-            foreach (ExtendedLevel level in PatchedContent.ExtendedLevels)
+            DawnLib.RegisterNetworkPrefab(unlock.prefabObject);
+            DawnLib.DefineUnlockable(NamespacedKey<DawnUnlockableItemInfo>.From(NAMESPACE, unlock.unlockableName), unlock, (UnlockableInfoBuilder info) =>
             {
-                if (weight0 != 0)
-                {
-                    // The array is rebuilt each time with the bush added, so it stacks with the
-                    // base weight and with any tag or moon entry that matches.
-                    var spawn = level.SelectableLevel.spawnableOutsideObjects.AddItem(new SpawnableOutsideObjectWithRarity(bush, AnimationCurve.Constant(0, 1, weight0))).ToArray();
-                    level.SelectableLevel.spawnableOutsideObjects = spawn;
-                }
-                foreach (string read in weight1.Split(','))
-                {
-                    if (read == string.Empty) continue;
-                    // Tag and moon names are matched without regard to case.
-                    foreach (ContentTag tag in level.ContentTags) //For per conditions!
-                    {
-                        try
-                        {
-                            string[] getTag = read.Split(':');
-                            if (getTag.Length == 3) getTag = new string[] { getTag[1], getTag[2] };
-
-                            if (tag.contentTagName.ToLower() == getTag[0].ToLower())
-                            {
-                                var spawn = level.SelectableLevel.spawnableOutsideObjects.AddItem(new SpawnableOutsideObjectWithRarity(bush, AnimationCurve.Constant(0, 1, short.Parse(getTag[1], CultureInfo.InvariantCulture)))).ToArray();
-                                level.SelectableLevel.spawnableOutsideObjects = spawn;
-                                // The break stops at the first matching tag, so one entry adds the
-                                // bush at most once per level even when several tags match.
-                                break;
-                            }
-                        }
-                        catch
-                        {
-                            // A bad entry is logged once for every tag on the level, because the
-                            // parse sits inside the tag loop.
-                            Plugin.mls.LogError("Invalid config input for hazard by tag. Skipping this iteration");
-                        }
-                    }
-                }
-                foreach (string read in weight2.Split(','))
-                {
-                    if (read == string.Empty) continue;
-                    try
-                    {
-                        string[] getTag = read.Split(':');
-                        if (getTag.Length == 3) getTag = new string[] { getTag[1], getTag[2] };
-
-                        // Every matching moon entry adds its own weight, so listing a moon twice
-                        // adds the hazard twice.
-                        if (level.NumberlessPlanetName.ToLower() == getTag[0].ToLower())
-                        {
-                            var spawn = level.SelectableLevel.spawnableOutsideObjects.AddItem(new SpawnableOutsideObjectWithRarity(bush, AnimationCurve.Constant(0, 1, short.Parse(getTag[1], CultureInfo.InvariantCulture)))).ToArray();
-                            level.SelectableLevel.spawnableOutsideObjects = spawn;
-                        }
-                    }
-                    catch
-                    {
-                        Plugin.mls.LogError("Invalid config input for hazard by moon. Skipping this iteration");
-                    }
-                }
-            }
+                info.SetCost(cost);
+            });
         }
-        private static void HazardWeight(IndoorMapHazardType bush, int weight0, string weight1, string weight2) //Add hazards to each level
-        {
-            // The prefab is registered with the crafting library before any level gets the hazard.
-            RalleZoCraft.Plugin.hazardInside.Add(bush.prefabToSpawn);
-            foreach (ExtendedLevel level in PatchedContent.ExtendedLevels)
-            {
-                if (weight0 != 0)
-                {
-                    // For indoor hazards the weight is used as the spawn-count curve, not a
-                    // rarity.
-                    var spawn = level.SelectableLevel.indoorMapHazards.AddItem(new IndoorMapHazard() { hazardType = bush, numberToSpawn = AnimationCurve.Constant(0, 1, weight0) }).ToArray();
-                    level.SelectableLevel.indoorMapHazards = spawn;
-                }
-                foreach (string read in weight1.Split(','))
-                {
-                    if (read == string.Empty) continue;
-                    foreach (ContentTag tag in level.ContentTags) //For per conditions!
-                    {
-                        try
-                        {
-                            string[] getTag = read.Split(':');
-                            if (getTag.Length == 3) getTag = new string[] { getTag[1], getTag[2] };
 
-                            if (tag.contentTagName.ToLower() == getTag[0].ToLower())
-                            {
-                                var spawn = level.SelectableLevel.indoorMapHazards.AddItem(new IndoorMapHazard() { hazardType = bush, numberToSpawn = AnimationCurve.Constant(0, 1, short.Parse(getTag[1], CultureInfo.InvariantCulture)) }).ToArray();
-                                level.SelectableLevel.indoorMapHazards = spawn;
-                                break;
-                            }
-                        }
-                        catch
-                        {
-                            Plugin.mls.LogError("Invalid config input for hazard by tag. Skipping this iteration");
-                        }
-                    }
-                }
-                foreach (string read in weight2.Split(','))
-                {
-                    if (read == string.Empty) continue;
-                    try
-                    {
-                        string[] getTag = read.Split(':');
-                        if (getTag.Length == 3) getTag = new string[] { getTag[1], getTag[2] };
-
-                        if (level.NumberlessPlanetName.ToLower() == getTag[0].ToLower())
-                        {
-                            var spawn = level.SelectableLevel.indoorMapHazards.AddItem(new IndoorMapHazard() { hazardType = bush, numberToSpawn = AnimationCurve.Constant(0, 1, short.Parse(getTag[1], CultureInfo.InvariantCulture)) }).ToArray();
-                            level.SelectableLevel.indoorMapHazards = spawn;
-                        }
-                    }
-                    catch
-                    {
-                        Plugin.mls.LogError("Invalid config input for hazard by moon. Skipping this iteration");
-                    }
-                }
-            }
-        }
-    }
-
-    #region Dessert Maker
-    public class IceCreamer : Crafter
-    {
-        protected override void __initializeVariables() { base.__initializeVariables(); }
-        protected override void __initializeRpcs() { base.__initializeRpcs(); }
-        protected internal override string __getTypeName() => "IceCreamer";
         /// <summary>
-        /// The base spawn logic is not called; only the recipe list is set.
+        /// With a single argument, C# overload resolution picks this overload over the one with an
+        /// optional cost. So only calls that pass an explicit cost reach the buyable path.
         /// </summary>
-        public override void OnNetworkSpawn() { recipeList = Plugin.icecreamer; }
+        private void Item(Item item)
+        {
+            if (!alt)
+            {
+                extMod.ExtendedItems.Add(ExtendedItem.Create(item));
+            }
+            else
+            {
+                ItemAlt(item);
+            }
+        }
+
+        /// <summary>
+        /// On the LethalLevelLoader path the item is always marked buyable, and creditsWorth takes
+        /// the cost as given, even when it is -1.
+        /// </summary>
+        private void Item(Item item, int cost = -1)
+        {
+            if (!alt)
+            {
+                item.creditsWorth = cost;
+                ExtendedItem extendedItem = ExtendedItem.Create(item);
+                extendedItem.IsBuyableItem = true;
+                extMod.ExtendedItems.Add(extendedItem);
+            }
+            else
+            {
+                ItemAlt(item, cost);
+            }
+        }
+
+        /// <summary>
+        /// The DawnLib key uses the item's asset name under NAMESPACE. The spawn prefab is
+        /// registered for networking before the item is defined.
+        /// </summary>
+        private void ItemAlt(Item item, int cost = -1)
+        {
+            NamespacedKey<DawnItemInfo> key = NamespacedKey<DawnItemInfo>.From(NAMESPACE, item.name);
+            DawnLib.RegisterNetworkPrefab(item.spawnPrefab);
+            DawnLib.DefineItem(key, item, itemInfo =>
+            {
+                // The weight callback is empty, so no spawn weights are set here for the scrap
+                // definition.
+                itemInfo.DefineScrap(scrap => scrap.SetWeights(weight =>
+                { }));
+                // A cost of -1 means no shop entry, so the item is defined as scrap only.
+                if (cost != -1)
+                {
+                    itemInfo.DefineShop(shop =>
+                    {
+                        shop.OverrideCost(cost);
+                    });
+                }
+            });
+        }
     }
-    #endregion
-
-    #region Oven Stove
-    public class Oven : Crafter
-    {
-
-        protected override void __initializeVariables() { base.__initializeVariables(); }
-        protected override void __initializeRpcs() { base.__initializeRpcs(); }
-        protected internal override string __getTypeName() => "Oven";
-        public override void OnNetworkSpawn() { recipeList = Plugin.oven; }
-    }
-    #endregion
-
-    #region Master Plot
-    /// <summary>
-    /// Plot group that holds shared capacity and nutrient values.
-    /// </summary>
-    public class MasterPlot : MonoBehaviour
-    {
-        [UnityEngine.SerializeField]
-        internal Plot[] plots;
-        [UnityEngine.SerializeField]
-        internal short capacity;
-
-        [UnityEngine.SerializeField]
-        internal short nitrogen;
-        [UnityEngine.SerializeField]
-        internal short phosphorous;
-        [UnityEngine.SerializeField]
-        internal short potassium;
-    }
-    #endregion
 }
