@@ -154,17 +154,17 @@ namespace NorteNor
                 GameObject gameObject;
                 // The first matching ingredient code wins, so an ingredient carrying several codes
                 // takes the earliest branch.
-                if (component.ingredient.Contains((short)12))
+                if (component.ingredient.Contains(12))
                     gameObject = Instantiate(Plugin.itemList[22].spawnPrefab, transform.position, transform.rotation, transform);
-                else if (component.ingredient.Contains((short)4))
+                else if (component.ingredient.Contains(4))
                     gameObject = Instantiate(Plugin.itemList[21].spawnPrefab, transform.position, transform.rotation, transform);
-                else if (component.ingredient.Contains((short)13))
+                else if (component.ingredient.Contains(13))
                     gameObject = Instantiate(Plugin.itemList[18].spawnPrefab, transform.position, transform.rotation, transform);
-                else if (component.ingredient.Contains((short)14))
+                else if (component.ingredient.Contains(14))
                     gameObject = Instantiate(Plugin.itemList[19].spawnPrefab, transform.position, transform.rotation, transform);
-                else if (component.ingredient.Contains((short)15))
+                else if (component.ingredient.Contains(15))
                     gameObject = Instantiate(Plugin.itemList[20].spawnPrefab, transform.position, transform.rotation, transform);
-                else if (component.ingredient.Contains((short)18))
+                else if (component.ingredient.Contains(18))
                     gameObject = Instantiate(Plugin.itemList[32].spawnPrefab, transform.position, transform.rotation, transform);
                 else
                     return;

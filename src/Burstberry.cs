@@ -47,7 +47,7 @@ namespace NorteNor
                 AnimateClientRpc(1293411866);
                 GameObject spawned1 = Instantiate(spawn1, transform.position, transform.rotation, transform);
                 spawned1.GetComponent<NetworkObject>().Spawn();
-                SpawnItemClientRpc(spawned1.GetComponent<NetworkObject>(), Random.Range(maxValue1 / 2, (int)maxValue1));
+                SpawnItemClientRpc(spawned1.GetComponent<NetworkObject>(), Random.Range(maxValue1 / 2, maxValue1));
             }
             grown = true;
         }

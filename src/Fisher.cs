@@ -67,7 +67,7 @@ public class Fisher : GrabbableObject
     public void SpawnBobber()
     {
         bobber = Instantiate(bobberPrefab, transform.position, transform.rotation).GetComponent<Bobber>();
-        bobber.GetComponent<Bobber>().fisher = this;
+        bobber.fisher = this;
         Rigidbody rb = bobber.GetComponent<Rigidbody>();
         rb.AddRelativeForce(Vector3.up * 20, ForceMode.VelocityChange);
         rb.transform.rotation = Quaternion.identity;

@@ -538,16 +538,16 @@ namespace NorteNor
     /// </summary>
     public class MasterPlot : MonoBehaviour
     {
-        [UnityEngine.SerializeField]
+        [SerializeField]
         internal Plot[] plots;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         internal short capacity;
 
-        [UnityEngine.SerializeField]
+        [SerializeField]
         internal short nitrogen;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         internal short phosphorous;
-        [UnityEngine.SerializeField]
+        [SerializeField]
         internal short potassium;
     }
     #endregion

@@ -224,7 +224,7 @@ public class Plot : Grower
 		GameObject obj;
 		// Value lies between 90% of maxValue scaled by the modifier and maxValue. Example:
 		// maxValue 50, modifier 0.5 gives a range of 22.5 to 50, truncated to a short.
-		short value = (short)(Random.Range((float)maxValue * 0.9f * modifier, maxValue));
+		short value = (short)(Random.Range(maxValue * 0.9f * modifier, maxValue));
 		if (produceRare != null && rareChance > Random.Range(0, 100))
 		{
 			obj = Instantiate(produceRare.spawnPrefab, transform);

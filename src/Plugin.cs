@@ -81,11 +81,11 @@ namespace NorteNor
             // counts, 7 and 5.
             fishExt = new List<Item>(7)
             {
-                RalleZoCraft.Plugin.itemList[4], RalleZoCraft.Plugin.itemList[8], itemList[35], itemList[36], Plugin.itemList[55], Plugin.itemList[56], Plugin.itemList[73]
+                RalleZoCraft.Plugin.itemList[4], RalleZoCraft.Plugin.itemList[8], itemList[35], itemList[36], itemList[55], itemList[56], itemList[73]
             };
             fishInt = new List<Item>(5)
             {
-                RalleZoCraft.Plugin.itemList[0], RalleZoCraft.Plugin.itemList[5], Plugin.itemList[64], Plugin.itemList[65], Plugin.itemList[73]
+                RalleZoCraft.Plugin.itemList[0], RalleZoCraft.Plugin.itemList[5], itemList[64], itemList[65], itemList[73]
             };
             // alt must be settled before the first Item or Unlockable call, because each call
             // picks its loader from it at call time.

@@ -26,7 +26,7 @@ namespace NorteNor
         private short maxValue;
 
         /// <summary> Layer mask used when checking for props within the rack. </summary>
-        internal static new int propsMask;
+        internal static int propsMask;
 
         /// <summary>When the network of the game object is spawned adding it to a list for later updating.</summary>
         public override async void OnNetworkSpawn()
@@ -58,7 +58,7 @@ namespace NorteNor
                 {
                     // Items are taken only while the rack's children, which are its items, leave a
                     // slot free, so one pass parents no more items than there are slots.
-                    if (hitColliders[i].gameObject.layer == 6 && transform.childCount < storage && hitColliders[i].TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains((short)11))
+                    if (hitColliders[i].gameObject.layer == 6 && transform.childCount < storage && hitColliders[i].TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains(11))
                     {
                         // Parenting here is local to this client; positions are only agreed across
                         // players once PlaceClientRpc runs.
@@ -74,7 +74,7 @@ namespace NorteNor
             short slot = 0;
             foreach (Transform child in transform)
             {
-                child.transform.localRotation = Quaternion.identity;
+                child.localRotation = Quaternion.identity;
                 // Every child is assumed to carry a GrabbableObject; a child without one makes
                 // item null and the next line throws.
                 GrabbableObject item = child.GetComponent<GrabbableObject>();
@@ -102,7 +102,7 @@ namespace NorteNor
             {
                 // Each tagged child rolls on its own, so on a given day any number of items can
                 // gain value, from none to all.
-                if (child.TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains((short)11) && Random.Range(0, 99) < grow)
+                if (child.TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains(11) && Random.Range(0, 99) < grow)
                 {
                     // The bonus is rolled once here and sent to every client, so all players add
                     // the same amount instead of each rolling their own.
@@ -132,7 +132,7 @@ namespace NorteNor
         {
             // Only items resting in the ship (parented to the elevator) are accepted; this keeps
             // held items, and items already on another rack, from being pulled in.
-            if (other.gameObject.layer == 6 && index.Value != storage && other.transform.parent == StartOfRound.Instance.elevatorTransform && other.TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains((short)11))
+            if (other.gameObject.layer == 6 && index.Value != storage && other.transform.parent == StartOfRound.Instance.elevatorTransform && other.TryGetComponent(out RalleZoCraft.Ingredient ingredient) && ingredient.ingredient.Contains(11))
             {
                 other.transform.SetParent(transform);
             }
@@ -156,7 +156,7 @@ namespace NorteNor
             {
                 return;
             }
-            if (!ingredient.ingredient.Contains((short)11))
+            if (!ingredient.ingredient.Contains(11))
             {
                 return;
             }
@@ -210,7 +210,7 @@ namespace NorteNor
                 return;
             }
             // Re-checks the tag on the server so a client cannot place a non-ingredient item.
-            if (!networkObject.TryGetComponent(out RalleZoCraft.Ingredient ingredient) || !ingredient.ingredient.Contains((short)11))
+            if (!networkObject.TryGetComponent(out RalleZoCraft.Ingredient ingredient) || !ingredient.ingredient.Contains(11))
             {
                 return;
             }

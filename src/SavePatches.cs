@@ -229,7 +229,7 @@ namespace NorteNor
                                         p.growChance = data.growChance;
                                         // rareChance exists only in version 2 and up; older saves
                                         // take the configured default.
-                                        if (ES3.Load<short>(versionSaveKey, currentFile) >= (short)2)
+                                        if (ES3.Load<short>(versionSaveKey, currentFile) >= 2)
                                         {
                                             p.rareChance = data.rareChance;
                                         }
