@@ -55,7 +55,7 @@ namespace NorteNor
                 isBiting = true;
                 AimGame.Instance.game.SetActive(true);
                 anim.SetInteger(play, 1);
-                fisher.anim.Play(567580192);
+                fisher.anim.Play(Fisher.bite);
                 HUDManager.Instance.ShakeCamera(ScreenShakeType.Small);
                 
                 yield return new WaitForSeconds(1.5f); //wait for player to click
@@ -63,7 +63,7 @@ namespace NorteNor
                 isBiting = false;
                 AimGame.Instance.game.SetActive(false);
                 anim.SetInteger(play, 0);
-                fisher.anim.Play(-1966666906);
+                fisher.anim.Play(Fisher.lose);
 
                 // Short gap after a missed bite before the jolt plays.
                 yield return new WaitForSeconds(0.4f);

@@ -19,8 +19,8 @@ public class Fisher : GrabbableObject
     [SerializeField]
     internal Animator anim;
     
-    private const int lose = -1966666906;
-    private const int bite = 567580192;
+    internal const int lose = -1966666906;
+    internal const int bite = 567580192;
     private const int cast = -1299573048;
     
     [SerializeField]
