@@ -51,7 +51,7 @@ namespace NorteNor
             PlayerControllerB player = null;
             // Guards so only one local player is damaged per burst even if several of its
             // colliders overlap.
-            bool flag = false;
+            bool hit = false;
             // An enemy with several colliders is hit once.
             var enemies = new System.Collections.Generic.HashSet<EnemyAI>();
 
@@ -61,9 +61,9 @@ namespace NorteNor
 
                 // Each client damages only the player it owns, so a burst costs every nearby
                 // player 30 once.
-                if (col.gameObject.layer == 3 && !flag && col.gameObject.TryGetComponent(out player) && player.IsOwner)
+                if (col.gameObject.layer == 3 && !hit && col.gameObject.TryGetComponent(out player) && player.IsOwner)
                 {
-                    flag = true;
+                    hit = true;
                     player.DamagePlayer(30, true, true, CauseOfDeath.Mauling);
                 }
                 else if (col.gameObject.layer == 19)

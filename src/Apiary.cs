@@ -12,7 +12,7 @@ namespace NorteNor
         [ES3Serializable]
         internal class Save
         {
-            private Apiary m;
+            private Apiary apiary;
 
             public short queenIndex;
             public bool queen;
@@ -22,9 +22,9 @@ namespace NorteNor
             public float queenMulti;
             public float hiveMulti;
 
-            public Save(Apiary __instance)
+            public Save(Apiary instance)
             {
-                m = __instance;
+                apiary = instance;
 
                 queenIndex = -1;
                 hiveIndex = new short[] { -1, -1, -1 };
@@ -34,13 +34,13 @@ namespace NorteNor
 
             internal Save GetInfo()
             {
-                queenIndex = m.queenIndex;
-                queen = m.queen;
-                hiveIndex = m.hiveIndex;
-                hives = m.hives;
-                queenValue = m.queenValue;
-                queenMulti = m.queenMulti;
-                hiveMulti = m.hiveMulti;
+                queenIndex = apiary.queenIndex;
+                queen = apiary.queen;
+                hiveIndex = apiary.hiveIndex;
+                hives = apiary.hives;
+                queenValue = apiary.queenValue;
+                queenMulti = apiary.queenMulti;
+                hiveMulti = apiary.hiveMulti;
 
                 return this;
             }

@@ -26,9 +26,9 @@ namespace NorteNor
         {
             // Parented to the ship so the items follow it, then moved under the hive's parent on
             // each client.
-            var box = Instantiate(Plugin.itemList[29].spawnPrefab, transform.position, transform.rotation, StartOfRound.Instance.elevatorTransform);
-            var comb = Instantiate(Plugin.itemList[30].spawnPrefab, transform.position, transform.rotation, StartOfRound.Instance.elevatorTransform);
-            if (box.TryGetComponent(out NetworkObject obj0) && comb.TryGetComponent(out NetworkObject obj1))
+            var honey = Instantiate(Plugin.itemList[29].spawnPrefab, transform.position, transform.rotation, StartOfRound.Instance.elevatorTransform);
+            var wax = Instantiate(Plugin.itemList[30].spawnPrefab, transform.position, transform.rotation, StartOfRound.Instance.elevatorTransform);
+            if (honey.TryGetComponent(out NetworkObject obj0) && wax.TryGetComponent(out NetworkObject obj1))
             {
                 obj0.Spawn();
                 obj1.Spawn();

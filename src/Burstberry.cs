@@ -15,17 +15,17 @@ namespace NorteNor
             bool hit = false;
             // An enemy with several colliders is hit once.
             var enemies = new System.Collections.Generic.HashSet<EnemyAI>();
-            foreach (var item in hitColliders)
+            foreach (var col in hitColliders)
             {
-                float dist = Vector3.Distance(transform.position, item.transform.position);
-                if (item.gameObject.layer == 3 && !hit && item.gameObject.TryGetComponent(out controller) && controller.IsOwner)
+                float dist = Vector3.Distance(transform.position, col.transform.position);
+                if (col.gameObject.layer == 3 && !hit && col.gameObject.TryGetComponent(out controller) && controller.IsOwner)
                 {
                     hit = true;
                     controller.DamagePlayer(30, true, true, CauseOfDeath.Inertia);
                 }
-                else if (item.gameObject.layer == 19)
+                else if (col.gameObject.layer == 19)
                 {
-                    EnemyAICollisionDetect enemy = item.GetComponentInChildren<EnemyAICollisionDetect>();
+                    EnemyAICollisionDetect enemy = col.GetComponentInChildren<EnemyAICollisionDetect>();
                     if (enemy != null && enemy.mainScript.IsOwner && enemies.Add(enemy.mainScript))
                     {
                         enemy.mainScript.HitEnemyOnLocalClient(3);

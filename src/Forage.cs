@@ -42,10 +42,10 @@ public class Forage : NetworkBehaviour
     [ServerRpc(RequireOwnership = false)]
     internal void SpawnItemServerRpc()
     {
-        var cur = Instantiate(spawn0, transform.position, transform.rotation, transform);
-        cur.GetComponent<NetworkObject>().Spawn();
+        var spawned = Instantiate(spawn0, transform.position, transform.rotation, transform);
+        spawned.GetComponent<NetworkObject>().Spawn();
         // Random.Range with ints excludes the max, so maxValue0 = 100 gives a value from 50 to 99.
-        SpawnItemClientRpc(cur.GetComponent<NetworkObject>(), Random.Range(maxValue0/2, maxValue0));
+        SpawnItemClientRpc(spawned.GetComponent<NetworkObject>(), Random.Range(maxValue0/2, maxValue0));
     }
 
     [ClientRpc]

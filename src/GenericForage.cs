@@ -18,9 +18,9 @@ public class GenericForage : Forage
         // Rolls 0 to 99, so grow0 is a percent chance; at most one spawn1 item until grown is
         // cleared.
         if (grown || Random.Range(0, 100) >= grow0) return;
-        var cur = Instantiate(spawn1, transform.position, transform.rotation, transform);
-        cur.GetComponent<NetworkObject>().Spawn();
-        SpawnItemClientRpc(cur.GetComponent<NetworkObject>(), Random.Range(maxValue1/2, maxValue1));
+        var spawned = Instantiate(spawn1, transform.position, transform.rotation, transform);
+        spawned.GetComponent<NetworkObject>().Spawn();
+        SpawnItemClientRpc(spawned.GetComponent<NetworkObject>(), Random.Range(maxValue1/2, maxValue1));
         grown = true;
     }
 
@@ -42,10 +42,10 @@ public class GenericForage : Forage
 
         // Casts down from two units above to settle the plant on the ground and tilt it to the
         // surface.
-        if (Physics.Raycast(transform.position+Vector3.up*2, Vector3.down, out RaycastHit lHit, 5f, 1107298561))
+        if (Physics.Raycast(transform.position+Vector3.up*2, Vector3.down, out RaycastHit hit, 5f, 1107298561))
         {
-            transform.position = lHit.point;
-            transform.up = lHit.normal;
+            transform.position = hit.point;
+            transform.up = hit.normal;
             transform.Rotate(Vector3.up*Random.Range(-180, 180), Space.Self);
         }
         GetComponent<NetworkObject>().Spawn(true);

@@ -31,10 +31,10 @@ namespace NorteNor
             {
                 // Index 7 of the keyword list is assumed to lead to the store node; any failure
                 // here, including a bad index, is caught and logged below.
-                TerminalNode _ = __instance.terminalNodes.allKeywords[7].specialKeywordResult; //Vanilla Store
+                TerminalNode storeNode = __instance.terminalNodes.allKeywords[7].specialKeywordResult; //Vanilla Store
                 // The list is only inserted when the node has the upgrades header and lacks the
                 // "PotA" text.
-                if (_.displayText.Contains("SHIP UPGRADES:") && !_.displayText.Contains("PotA")) //Omni Store
+                if (storeNode.displayText.Contains("SHIP UPGRADES:") && !storeNode.displayText.Contains("PotA")) //Omni Store
                 {
                     string mid = string.Empty;
                     foreach (ExtendedUnlockableItem a in Plugin.extMod.ExtendedUnlockableItems)
@@ -43,7 +43,7 @@ namespace NorteNor
                     }
                     // Inserts right after the first colon in the text, so the entries appear
                     // directly under the first header ending in a colon.
-                    _.displayText = _.displayText.Insert(_.displayText.IndexOf(":") + 1, mid);
+                    storeNode.displayText = storeNode.displayText.Insert(storeNode.displayText.IndexOf(":") + 1, mid);
                 }
             }
             catch
@@ -228,16 +228,16 @@ namespace NorteNor
                         }
                     }
                 }
-                Transform loading = UnityEngine.Object.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/FridgeStack.prefab")).transform;
-                loading.SetParent(unlock.prefabObject.transform);
-                loading.localPosition = Vector3.zero;
-                loading.localRotation = Quaternion.identity;
+                Transform fridgeStack = UnityEngine.Object.Instantiate(Plugin.bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/FridgeStack.prefab")).transform;
+                fridgeStack.SetParent(unlock.prefabObject.transform);
+                fridgeStack.localPosition = Vector3.zero;
+                fridgeStack.localRotation = Quaternion.identity;
                 // The bottom stack is reparented onto the door so it moves with the door when it
                 // opens.
-                Transform trans = loading.Find("FridgeStack0");
-                trans.SetParent(unlock.prefabObject.transform.Find("FridgeBody/FridgeDoorBottom"));
-                trans.localPosition = Vector3.zero;
-                trans.localRotation = Quaternion.identity;
+                Transform bottomStack = fridgeStack.Find("FridgeStack0");
+                bottomStack.SetParent(unlock.prefabObject.transform.Find("FridgeBody/FridgeDoorBottom"));
+                bottomStack.localPosition = Vector3.zero;
+                bottomStack.localRotation = Quaternion.identity;
 
                 // Each scan tags every item with the given name, not only the first.
                 foreach (Item item in __instance.allItemsList.itemsList) { if (item.itemName == "Cookie pan") AddIngredient(item, 28); }

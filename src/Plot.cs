@@ -173,12 +173,12 @@ public class Plot : Grower
 			usePotassium = seed.usePotassium;
 			maxValue = seed.maxValue;
 			canAge = seed.canAge;
-			List<short> t = new List<short>();
+			List<short> stages = new List<short>();
 			foreach (GameObject prefab in seed.crop)
 			{
-				t.Add((short)Plugin.cropList.IndexOf(prefab));
+				stages.Add((short)Plugin.cropList.IndexOf(prefab));
 			}
-			cropStages = t.ToArray();
+			cropStages = stages.ToArray();
 			// Stage 0 is the first model shown. An empty crop list throws here, and a prefab
 			// missing from cropList gives index -1.
 			cropID = cropStages[0];
@@ -331,9 +331,9 @@ public class Plot : Grower
 		public short type;
 		public bool canAge;
 
-		public Save(Plot __instance)
+		public Save(Plot instance)
 		{
-			this.GrowingPlot = __instance;
+			this.GrowingPlot = instance;
 			produce = -1;
 			produceRare = -1;
 		}

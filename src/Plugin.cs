@@ -54,8 +54,8 @@ namespace NorteNor
             // The asset bundle file is expected next to the plugin DLL, under the name
             // "lorrolorcooked".
             string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string request = Path.Combine(location, "lorrolorcooked");
-            bundle = AssetBundle.LoadFromFile(request);
+            string bundlePath = Path.Combine(location, "lorrolorcooked");
+            bundle = AssetBundle.LoadFromFile(bundlePath);
 
             // Every asset path below must match the bundle exactly, or LoadAsset returns null and
             // the next dereference throws, stopping Awake.
@@ -161,15 +161,15 @@ namespace NorteNor
             {
                 Item(seed, LorrolorCookedConfig.seed0Cost.Value);
             }
-            Item item2 = bundle.LoadAsset<Item>("Assets/LorrolorCooked/Asset/Item/Fertilizer0.asset");
+            Item fertilizer = bundle.LoadAsset<Item>("Assets/LorrolorCooked/Asset/Item/Fertilizer0.asset");
             if (LorrolorCookedConfig.immersion.Value)
             {
                 // The first existing material is kept and a soil material is added as a second
                 // slot. The prefab's mesh needs a second submesh for it to show.
-                MeshRenderer meshRenderer = item2.spawnPrefab.GetComponent<MeshRenderer>();
+                MeshRenderer meshRenderer = fertilizer.spawnPrefab.GetComponent<MeshRenderer>();
                 meshRenderer.SetSharedMaterials(new List<Material>(2) { meshRenderer.sharedMaterials[0], bundle.LoadAsset<Material>("Assets/LorrolorCooked/Material/Soil0.mat") });
             }
-            Item(item2, LorrolorCookedConfig.fertilizer0Cost.Value);
+            Item(fertilizer, LorrolorCookedConfig.fertilizer0Cost.Value);
             // Each unlockList index is tied to one cost setting. The plot and barrel prices are
             // reused for several furniture entries.
             Unlockable(unlockList[0], LorrolorCookedConfig.grinder0Cost.Value);
