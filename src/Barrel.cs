@@ -188,8 +188,7 @@ namespace NorteNor
         {
             if (netObjRef.TryGet(out var networkObject))
             {
-                var grabbable = networkObject.GetComponent<GrabbableObject>();
-                grabbable.SetScrapValue(value);
+                networkObject.GetComponent<GrabbableObject>().SetScrapValue(value);
             }
         }
 

@@ -41,13 +41,11 @@ namespace NorteNor
         {
             if(netObjRef0.TryGet(out var networkObject0) && netObjRef1.TryGet(out var networkObject1))
             {
-                var grabbable0 = networkObject0.GetComponent<GrabbableObject>();
                 // Each half uses integer division, so an odd value loses one; 25 gives 12 and 12.
-                grabbable0.SetScrapValue(GetComponent<GrabbableObject>().scrapValue / 2);
+                networkObject0.GetComponent<GrabbableObject>().SetScrapValue(GetComponent<GrabbableObject>().scrapValue / 2);
                 networkObject0.transform.SetParent(transform.parent);
 
-                var grabbable1 = networkObject1.GetComponent<GrabbableObject>();
-                grabbable1.SetScrapValue(GetComponent<GrabbableObject>().scrapValue / 2);
+                networkObject1.GetComponent<GrabbableObject>().SetScrapValue(GetComponent<GrabbableObject>().scrapValue / 2);
                 networkObject1.transform.SetParent(transform.parent);
             }
 

@@ -61,8 +61,7 @@ public class BeePacifier : NetworkBehaviour
         // resolved yet, the value is not applied on this client.
         if (netObjRef.TryGet(out var networkObject))
         {
-            var scrap = networkObject.GetComponent<GrabbableObject>();
-            scrap.SetScrapValue(value);
+            networkObject.GetComponent<GrabbableObject>().SetScrapValue(value);
         }
     }
 }

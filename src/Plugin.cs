@@ -263,8 +263,7 @@ namespace NorteNor
             }
             if (LorrolorCookedConfig.enableAnglowbush.Value)
             {
-                GameObject anglowbush = bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Forage/Bush1.prefab");
-                LethalLevelLoaderNetworkManager.RegisterNetworkPrefab(anglowbush);
+                LethalLevelLoaderNetworkManager.RegisterNetworkPrefab(bundle.LoadAsset<GameObject>("Assets/LorrolorCooked/Prefab/Forage/Bush1.prefab"));
             }
             if (LorrolorCookedConfig.enableMandrake.Value)
             {

@@ -69,18 +69,15 @@ namespace NorteNor
                     {
                         if (typeof(Plot) == g.GetType())
                         {
-                            Plot p = (Plot)g;
-                            plotInfoList.Add(p.save.GetInfo());
+                            plotInfoList.Add(((Plot)g).save.GetInfo());
                         }
                         else if (typeof(Barrel) == g.GetType())
                         {
-                            Barrel b = (Barrel)g;
-                            barrelInfoList.Add(b.save.GetInfo());
+                            barrelInfoList.Add(((Barrel)g).save.GetInfo());
                         }
                         else if (typeof(Apiary) == g.GetType())
                         {
-                            Apiary a = (Apiary)g;
-                            apiaryInfoList.Add(a.save.GetInfo());
+                            apiaryInfoList.Add(((Apiary)g).save.GetInfo());
                         }
                     }
                 }
@@ -189,7 +186,7 @@ namespace NorteNor
                 {
                     // Each saved plot fills the first empty plot of the same type; if more entries
                     // than plots exist, the extras are dropped.
-                    Plot.Save[] plotInfoArray = JsonConvert.DeserializeObject<Plot.Save[]>(ES3.Load<string>(plotSaveKey, currentFile)).ToArray();
+                    Plot.Save[] plotInfoArray = JsonConvert.DeserializeObject<Plot.Save[]>(ES3.Load<string>(plotSaveKey, currentFile));
                     foreach (Plot.Save data in plotInfoArray)
                     {
                         foreach (Plot p in plotList)
@@ -289,7 +286,7 @@ namespace NorteNor
                     // Barrels are matched by list order, so they must register in the same order
                     // on every load; more saved entries than barrels throws, which the outer catch
                     // turns into an aborted load.
-                    Barrel.Save[] barrelInfoArray = JsonConvert.DeserializeObject<Barrel.Save[]>(ES3.Load<string>(barrelSaveKey, currentFile)).ToArray();
+                    Barrel.Save[] barrelInfoArray = JsonConvert.DeserializeObject<Barrel.Save[]>(ES3.Load<string>(barrelSaveKey, currentFile));
                     short overallIndex = 0;
                     foreach (Barrel.Save data in barrelInfoArray)
                     {
@@ -305,7 +302,7 @@ namespace NorteNor
                 {
                     // Apiaries also match by registration order, with the same overflow rule as
                     // barrels.
-                    Apiary.Save[] apiaryInfoArray = JsonConvert.DeserializeObject<Apiary.Save[]>(ES3.Load<string>(apiarySaveKey, currentFile)).ToArray();
+                    Apiary.Save[] apiaryInfoArray = JsonConvert.DeserializeObject<Apiary.Save[]>(ES3.Load<string>(apiarySaveKey, currentFile));
                     short overallIndex = 0;
                     foreach (Apiary.Save data in apiaryInfoArray)
                     {
