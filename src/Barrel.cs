@@ -1,7 +1,6 @@
 using GameNetcodeStuff;
 using RalleZoCraft;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using Unity.Netcode;
 using UnityEngine;
 

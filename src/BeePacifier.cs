@@ -1,13 +1,4 @@
-using System;
 using UnityEngine;
-using BepInEx;
-using BepInEx.Configuration;
-using BepInEx.Logging;
-using HarmonyLib;
-using LethalLevelLoader;
-using GameNetcodeStuff;
-using System.Reflection.Emit;
-using Newtonsoft.Json;
 using Unity.Netcode;
 using NorteNor;
 

@@ -1,7 +1,4 @@
-using GameNetcodeStuff;
 using System.Collections;
-using System.Collections.Generic;
-using Unity.Netcode;
 using UnityEngine;
 
 namespace NorteNor

@@ -1,7 +1,4 @@
-using LethalLevelLoader;
 using RalleZoCraft;
-using Unity.Netcode;
-using UnityEngine;
 
 namespace NorteNor
 {

@@ -1,8 +1,3 @@
-using System;
-using GameNetcodeStuff;
-using HarmonyLib;
-using LethalLevelLoader;
-using RalleZoCraft;
 using Unity.Netcode;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,11 +1,4 @@
-using System;
-using GameNetcodeStuff;
-using HarmonyLib;
-using LethalLevelLoader;
 using RalleZoCraft;
-using Unity.Netcode;
-using UnityEngine;
-using Random = UnityEngine.Random;
 
 namespace NorteNor;
 

@@ -1,8 +1,4 @@
-using GameNetcodeStuff;
-using RalleZoCraft;
 using Unity.Netcode;
-using UnityEngine;
-using Random = UnityEngine.Random;
 
 namespace NorteNor;
 

@@ -1,5 +1,3 @@
-using BepInEx;
-using BepInEx.Configuration;
 using System.Collections.Generic;
 using System.Linq;
 using Unity.Netcode;
@@ -7,12 +5,8 @@ using UnityEngine;
 using RalleZoCraft;
 using System;
 using HarmonyLib;
-using BepInEx.Bootstrap;
 using LethalLevelLoader;
-using System.Collections;
-using System.Runtime.CompilerServices;
 using System.Globalization;
-using BepInEx.Logging;
 
 namespace NorteNor
 {

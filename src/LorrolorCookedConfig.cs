@@ -1,11 +1,4 @@
-using System.Runtime.CompilerServices;
-using BepInEx;
 using BepInEx.Configuration;
-using BepInEx.Logging;
-using GameNetcodeStuff;
-using HarmonyLib;
-using Unity.Netcode;
-using UnityEngine;
 
 /// <summary>
 /// Binds every user setting to the BepInEx config file. The section and key strings are what

@@ -1,4 +1,3 @@
-using BepInEx.Bootstrap;
 using GameNetcodeStuff;
 using System.Collections.Generic;
 using Unity.Netcode;

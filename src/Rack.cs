@@ -1,6 +1,4 @@
 using GameNetcodeStuff;
-using HarmonyLib;
-using System.Linq;
 using System.Threading.Tasks;
 using Unity.Netcode;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using GameNetcodeStuff;
 using HarmonyLib;
 using Newtonsoft.Json;
 using UnityEngine;
-using System.Linq;
 
 namespace NorteNor
 {

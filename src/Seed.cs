@@ -1,6 +1,3 @@
-using GameNetcodeStuff;
-using System;
-using Unity.Netcode;
 using UnityEngine;
 
 namespace NorteNor

@@ -1,6 +1,4 @@
 using RalleZoCraft;
-using Unity.Netcode;
-using UnityEngine;
 
 namespace NorteNor
 {
