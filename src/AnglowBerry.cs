@@ -17,7 +17,7 @@ namespace NorteNor
         [SerializeField]
         Transform harvest;
 
-        bool IHittable.Hit(int force, Vector3 hitDirection, PlayerControllerB playerWhoHit, bool playHitSFX, int hitID = -1)
+        bool IHittable.Hit(int force, Vector3 hitDirection, PlayerControllerB playerWhoHit, bool playHitSFX, int hitID)
         {
             // Once burst, further hits are refused until regrowth, so hp never drops below zero.
             if (hp == 0)
