@@ -119,10 +119,10 @@ namespace NorteNor
 
         internal override void Produce()
         {
-            if (UnityEngine.Random.Range(0, 99) > grow)
+            if (Random.Range(0, 99) > grow)
                 return;
 
-            queenValue += UnityEngine.Random.Range(1, 5);
+            queenValue += Random.Range(1, 5);
         }
 
         internal override void Age()
@@ -144,7 +144,7 @@ namespace NorteNor
                     {
                         NetworkObject netObj = new_hive.GetComponent<NetworkObject>();
                         netObj.Spawn();
-                        AgeClientRpc(netObj, (short)(queenValue * queenMulti + UnityEngine.Random.Range(5, maxValue) * hiveMulti * synergyMulti), true);
+                        AgeClientRpc(netObj, (short)(queenValue * queenMulti + Random.Range(5, maxValue) * hiveMulti * synergyMulti), true);
                     }
                 }
             }
@@ -186,7 +186,7 @@ namespace NorteNor
             }
             else if (playerWhoTriggered.currentlyHeldObjectServer.itemProperties.itemId == 1531 && hives != 3)
             {
-                PlaceServerRpc(true, 0, 1f, (short)UnityEngine.Random.Range(5, 20));
+                PlaceServerRpc(true, 0, 1f, (short)Random.Range(5, 20));
                 PlaceServerRpc(false, 0, 1f);
                 playerWhoTriggered.DespawnHeldObject();
             }

@@ -38,7 +38,7 @@ public class BeePacifier : NetworkBehaviour
         // The value is rolled once here and sent to clients, so every machine shows the same
         // number. Unity's integer Random.Range never returns the max, so minValue 10 and maxValue
         // 20 gives 10 to 19.
-        PacifyClientRpc(netObj, UnityEngine.Random.Range(item.minValue, item.maxValue));
+        PacifyClientRpc(netObj, Random.Range(item.minValue, item.maxValue));
         Destroy(obj);
     }
 

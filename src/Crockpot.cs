@@ -10,10 +10,6 @@ namespace NorteNor
             recipeList = Plugin.crockpot;
         }
 
-        public Crockpot()
-        {
-        }
-
         protected override void __initializeVariables()
         {
             base.__initializeVariables();

@@ -77,10 +77,6 @@ namespace NorteNor
             transform.parent.GetComponent<NetworkObject>().Spawn(destroyWithScene: true);
         }
 
-        public BurstBerry()
-        {
-        }
-
         protected override void __initializeVariables()
         {
             base.__initializeVariables();
